@@ -1,0 +1,1157 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace jp.co.mivolix.FiscalDriver.CashDrawer
+{
+    [Microsoft.PointOfService.ServiceObject(Microsoft.PointOfService.DeviceType.CashDrawer, "MIVOLIX CashDrawer", "MIVOLIX FiscalDriver For CashDrawer", 112, 30)]
+    public class CommonCashDrawerService : Microsoft.PointOfService.CashDrawer
+    {
+        public CommonCashDrawerService()
+        {
+            DLLHandler = IntPtr.Zero;
+        }
+
+        // DLL の Export Function の Import
+        [DllImport("kernel32", SetLastError = true, CharSet = CharSet.Unicode)]
+        static extern IntPtr LoadLibrary(
+                    string librayName);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern System.IntPtr OpenServiceDLL(String DeviceClass, String DeviceName, String installpath, out int lRCEX);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern int ClaimDLL(
+            int Timeout,
+            out int lRCEX, IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern int CheckHealth(
+            int Level,
+            out int lRCEX, IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern int Close(
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern int COFreezeEvents(
+            int Freeze,
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int CompareFirmwareVersion(
+            string FirmwareFileName,
+            out int lResult,
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int DirectIO(
+            int Command,
+            ref int pData,
+            int ObjectType,
+            out System.IntPtr pString,
+            int ObjectLength,
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern void GetPropertyNumber(
+            int PropIndex,
+            out int iValue,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern void GetPropertyString(
+            int PropIndex,
+            ref System.IntPtr pBuffer,
+            IntPtr dllHandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern int Release(
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int ResetStatistics(
+            string StatisticsBuffer,
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int RetrieveStatistics(
+            string StatisticsData,
+            ref System.IntPtr pBuffer,
+            out int lRCEX,
+            IntPtr dllHandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern int SetPropertyNumber(
+            int PropIndex,
+            int Number,
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int SetPropertyString(
+            int PropIndex,
+            string String,
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int UpdateFirmware(
+            string FirmwareFileName,
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int UpdateStatistics(
+            string StatisticsBuffer,
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern int OpenDrawer(
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern int WaitForDrawerClose(
+            int lBeepTimeout,
+            int lBeepFrequency,
+            int lBeepDuration,
+            int lBeepDelay,
+            out int lRCEX,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern void InitFrameModule(
+            int lDriverType,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern void RegisterDirectIOEventCallback(DirectIOEventCallback pCallbackMethod,
+            IntPtr objCallbackClass);
+
+        [DllImport("CashDrawerNativeAccess.dll")]
+        protected static extern void RegisterStatusUpdateEventCallback(StatusUpdateEventCallback pCallbackMethod,
+            IntPtr objCallbackClass);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern void DeleteBSTRBuffer(ref System.IntPtr pBuffer, IntPtr dllHandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int GetErrorMessage(
+            System.Text.StringBuilder message,
+            IntPtr dllhandle);
+
+        [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int GetErrorMessageLen(
+            IntPtr dllhandle);
+
+        #region プロパティ
+        public override bool CapStatus
+        {
+            get
+            {
+                CheckOpen();
+                int n = 0;
+                GetPropertyNumber(1501, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+
+        public override bool CapCompareFirmwareVersion
+        {
+            get
+            {
+                CheckOpen();
+                int n = 0;
+                GetPropertyNumber(504, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+
+        public override bool CapUpdateFirmware
+        {
+            get
+            {
+                CheckOpen();
+                int n = 0;
+                GetPropertyNumber(505, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+
+        public override bool CapStatusMultiDrawerDetect
+        {
+            get
+            {
+                CheckOpen();
+                int n = 0;
+                GetPropertyNumber(1502, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+
+        public override bool DrawerOpened
+        {
+            get
+            {
+                this.CheckOpenEnabled();
+                int n = 0;
+                GetPropertyNumber(1001, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+        #endregion
+        #region メソッド
+        public override void OpenDrawer()
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                n = OpenDrawer(out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        public override void WaitForDrawerClose(int beepTimeout, int beepFrequency, int beepDuration, int beepDelay)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                n = WaitForDrawerClose(beepTimeout, beepFrequency, beepDuration, beepDelay,out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        #endregion
+        #region プロパティ
+        public override Microsoft.PointOfService.PowerReporting CapPowerReporting
+        {
+            get
+            {
+                CheckOpen();
+                int n = 0;
+                GetPropertyNumber(501, out n, this.DLLHandler);
+                switch (n)
+                {
+                    case 2:
+                        return Microsoft.PointOfService.PowerReporting.Advanced;
+                    case 1:
+                        return Microsoft.PointOfService.PowerReporting.Simple;
+                    case 0:
+                        return Microsoft.PointOfService.PowerReporting.None;
+                    default:
+                        return Microsoft.PointOfService.PowerReporting.None;
+                }
+            }
+        }
+        public override bool CapStatisticsReporting
+        {
+            get
+            {
+                this.CheckOpen();
+                int n = 0;
+                GetPropertyNumber(502, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+
+        public override bool CapUpdateStatistics
+        {
+            get
+            {
+                this.CheckOpen();
+                int n = 0;
+                GetPropertyNumber(503, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+        #endregion
+
+        #region メソッド
+        public override string CheckHealth(Microsoft.PointOfService.HealthCheckLevel level)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int lLevel = 1;
+                int rcex = 0;
+                string result;
+                switch (level)
+                {
+                    case Microsoft.PointOfService.HealthCheckLevel.Internal:
+                        lLevel = 1;
+                        break;
+                    case Microsoft.PointOfService.HealthCheckLevel.External:
+                        lLevel = 2;
+                        break;
+                    case Microsoft.PointOfService.HealthCheckLevel.Interactive:
+                        lLevel = 3;
+                        break;
+                    default:
+                        lLevel = 1;
+                        break;
+                }
+                n = CheckHealth(lLevel, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+				result = CheckHealthText;
+                return result;
+            }
+        }
+        public override string CheckHealthText
+        {
+            get
+            {
+                CheckOpen();
+                string result = GetPropertyStringImpl(1000001, "", this.DLLHandler);
+                return result != null ? result : "";
+            }
+        }
+        public override void Claim(int timeout)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                n = ClaimDLL(timeout, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+                this.bClaimed = true;
+            }
+        }
+        public override bool Claimed
+        {
+            get
+            {
+                this.CheckOpen();
+                int n = 0;
+                GetPropertyNumber(1, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+        public override void Close()
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                n = Close(out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+                this.bEnabled = false;
+                this.bClaimed = false;
+                this.bOpened = false;
+            }
+        }
+        public override string DeviceDescription
+        {
+            get
+            {
+                this.CheckOpen();
+                string n = this.GetPropertyStringImpl(1000002, "", this.DLLHandler);
+                return n != null ? n : "";
+            }
+        }
+        public override bool DeviceEnabled
+        {
+            get
+            {
+                this.CheckOpen();
+                int n;
+                GetPropertyNumber(3, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+            set
+            {
+                lock (this)
+                {
+                    int n;
+                    int value2 = 0;
+                    int rcex = 0;
+                    n = 0;
+                    if (value)
+                    {
+                        n = 1;
+                    }
+                    value2 = SetPropertyNumber(3, n, out rcex, this.DLLHandler);
+                    if (value2 != 0)
+                    {
+                        throw this.CreatePosControlException(value2, rcex);
+                    }
+                    if (value)
+                    {
+                        this.bEnabled = true;
+                    }
+                    else
+                    {
+                        this.bEnabled = false;
+                    }
+                }
+            }
+        }
+        public override string DeviceName
+        {
+            get
+            {
+                string s = this.GetPropertyStringImpl(1000003, "", this.DLLHandler);
+                return s != null ? s : "";
+            }
+        }
+        public override Microsoft.PointOfService.DirectIOData DirectIO(int command, int data, object obj)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                IntPtr ptrMem;
+                if (obj is string)
+                {
+                    string ptr = (String)obj;
+                    ptrMem = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(ptr);
+                    n = DirectIO(command, ref data, 2, out ptrMem, ptr.Length, out rcex, this.DLLHandler);
+                }
+                else if (obj is byte[])
+                {
+                    byte[] ptr = (byte[])obj;
+                    int iSize;
+                    if (0 < ptr.Length)
+                    {
+                        iSize = System.Runtime.InteropServices.Marshal.SizeOf(ptr[0]) * ptr.Length;
+                        ptrMem = System.Runtime.InteropServices.Marshal.AllocHGlobal(iSize);
+                        System.Runtime.InteropServices.Marshal.Copy(ptr, 0, ptrMem, ptr.Length);
+                    }
+                    else
+                    {
+                        ptrMem = IntPtr.Zero;
+                    }
+
+                    n = DirectIO(command, ref data, 1, out ptrMem, ptr.Length, out rcex, this.DLLHandler);
+                }
+                else
+                {
+                    throw new Microsoft.PointOfService.PosControlException("The 3rd parameter is illegal.", Microsoft.PointOfService.ErrorCode.Failure);
+                }
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+                Microsoft.PointOfService.DirectIOData result = new Microsoft.PointOfService.DirectIOData(data, obj);
+                return result;
+            }
+        }
+        public override bool FreezeEvents
+        {
+            get
+            {
+                this.CheckOpen();
+                int n = 0;
+                GetPropertyNumber(4, out n, this.DLLHandler);
+                if (n == 0)
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+            set
+            {
+                lock (this)
+                {
+                    int n;
+                    int value2 = 0;
+                    int rcex = 0;
+                    n = 0;
+                    if (value)
+                    {
+                        n = 1;
+                    }
+                    value2 = SetPropertyNumber(4, n, out rcex, this.DLLHandler);
+                    if (value2 != 0)
+                    {
+                        throw this.CreatePosControlException(value2, rcex);
+                    }
+                }
+            }
+        }
+        public override void Open()
+        {
+            lock (this)
+            {
+                if (this.bOpened)
+                {
+                    throw new Microsoft.PointOfService.PosControlException("already opened", Microsoft.PointOfService.ErrorCode.Illegal);
+                }
+                try
+                {
+                    string logicalname = base.GetConfigurationProperty("LogicalName");
+                    string installpath = base.GetConfigurationProperty("InstallFolderPath");
+
+                    int rcex = 0;
+
+                    this.DLLHandler = OpenServiceDLL("CashDrawer", logicalname, installpath, out rcex);
+                    if (this.DLLHandler == (IntPtr)0)
+                    {
+                        throw new Microsoft.PointOfService.PosControlException("Could not get handle", Microsoft.PointOfService.ErrorCode.Failure);
+                    }
+
+                    this.StatusUpdateFuncPointer = new StatusUpdateEventCallback(inner_StatusUpdateEvent);
+                    this.DirectioFuncPointer = new DirectIOEventCallback(inner_DirectIOEvent);
+                    RegisterStatusUpdateEventCallback(this.StatusUpdateFuncPointer, (IntPtr)DLLHandler);
+                    RegisterDirectIOEventCallback(this.DirectioFuncPointer, (IntPtr)DLLHandler);
+
+                    this.bOpened = true;
+                }
+                catch (Exception e)
+                {
+                    throw new Microsoft.PointOfService.PosControlException(e.Message, Microsoft.PointOfService.ErrorCode.NoService);
+                }
+            }
+        }
+        public override Microsoft.PointOfService.PowerNotification PowerNotify
+        {
+            get
+            {
+                CheckOpen();
+                int n = 0;
+                GetPropertyNumber(13, out n, this.DLLHandler);
+                if (n == 1)
+                {
+                    return Microsoft.PointOfService.PowerNotification.Enabled;
+                }
+                return Microsoft.PointOfService.PowerNotification.Disabled;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int n;
+                    int value2 = 0;
+                    int rcex;
+                    rcex = 0;
+                    n = 0;
+                    if (value == Microsoft.PointOfService.PowerNotification.Enabled)
+                    {
+                        n = 1;
+                    }
+                    value2 = SetPropertyNumber(13, n, out rcex, this.DLLHandler);
+                    if (value2 != 0)
+                    {
+                        throw this.CreatePosControlException(value2, rcex);
+                    }
+                }
+            }
+        }
+        public override Microsoft.PointOfService.PowerState PowerState
+        {
+            get
+            {
+                CheckOpen();
+                int n = 0;
+                GetPropertyNumber(14, out n, this.DLLHandler);
+                switch (n)
+                {
+                    case 2002:
+                        return Microsoft.PointOfService.PowerState.Off;
+                    case 2004:
+                        return Microsoft.PointOfService.PowerState.OffOffline;
+                    case 2001:
+                        return Microsoft.PointOfService.PowerState.Online;
+                    case 2000:
+                        return Microsoft.PointOfService.PowerState.Unknown;
+                    default:
+                        return Microsoft.PointOfService.PowerState.Unknown;
+                }
+            }
+        }
+        public override void Release()
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                n = Release(out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+                this.bClaimed = false;
+            }
+        }
+        public override void ResetStatistic(string statistic)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                n = ResetStatistics(statistic, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        public override void ResetStatistics(string[] statistics)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                int i;
+                for (i = 0; i < statistics.Length; i++)
+                {
+                    if (i != 0)
+                    {
+                        sb.Append(",");
+                    }
+                    sb.Append(statistics[i]);
+                }
+                int rcex = 0;
+                int n = ResetStatistics(sb.ToString(), out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        public override void ResetStatistics(Microsoft.PointOfService.StatisticCategories statistics)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                string temp = "";
+                if (statistics == Microsoft.PointOfService.StatisticCategories.All)
+                {
+                    temp = "";
+                }
+                else if (statistics == Microsoft.PointOfService.StatisticCategories.Manufacturer)
+                {
+                    temp = "M_";
+                }
+                else
+                {
+                    temp = "U_";
+                }
+                int rcex = 0;
+                int n = ResetStatistics(temp, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        public override void ResetStatistics()
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int rcex = 0;
+                int n = ResetStatistics("", out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        public override string RetrieveStatistic(string statistic)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int rcex = 0;
+                string str = statistic;
+                string result = "";
+                System.IntPtr buf = new System.IntPtr();
+                int n = RetrieveStatistics(str, ref buf, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+                string text = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
+                result = text;
+                DeleteBSTRBuffer(ref buf, this.DLLHandler);
+                return result;
+            }
+        }
+        public override string RetrieveStatistics(string[] statistics)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                int i;
+                for (i = 0; i < statistics.Length; i++)
+                {
+                    if (i != 0)
+                    {
+                        sb.Append(",");
+                    }
+                    sb.Append(statistics[i]);
+                }
+                int rcex = 0;
+                string str = sb.ToString();
+                string result = "";
+                System.IntPtr buf = new System.IntPtr();
+                int n = RetrieveStatistics(str, ref buf, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+                string text = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
+                result = text;
+                DeleteBSTRBuffer(ref buf, this.DLLHandler);
+                return result;
+            }
+        }
+        public override string RetrieveStatistics(Microsoft.PointOfService.StatisticCategories statistics)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                string temp = "";
+                if (statistics == Microsoft.PointOfService.StatisticCategories.All)
+                {
+                    temp = "";
+                }
+                else if (statistics == Microsoft.PointOfService.StatisticCategories.Manufacturer)
+                {
+                    temp = "M_";
+                }
+                else
+                {
+                    temp = "U_";
+                }
+                int rcex = 0;
+                string result = "";
+                System.IntPtr buf = new System.IntPtr();
+                int n = RetrieveStatistics(temp, ref buf, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+                string text = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
+                result = text;
+                DeleteBSTRBuffer(ref buf, this.DLLHandler);
+                return result;
+            }
+        }
+        public override string RetrieveStatistics()
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int rcex = 0;
+                string result = "";
+                System.IntPtr buf = new System.IntPtr();
+                int n = RetrieveStatistics("", ref buf, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+                result = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
+                DeleteBSTRBuffer(ref buf, this.DLLHandler);
+                return result;
+            }
+        }
+        public override string ServiceObjectDescription
+        {
+            get
+            {
+                string n = this.GetPropertyStringImpl(1000004, "", this.DLLHandler);
+                return n != null ? n : "";
+            }
+        }
+        public override Microsoft.PointOfService.ControlState State
+        {
+            get
+            {
+                if (bOpened == false)
+                {
+                    return Microsoft.PointOfService.ControlState.Closed;
+                }
+                this.CheckOpen();
+                int n = 0;
+                GetPropertyNumber(9, out n, this.DLLHandler);
+                Microsoft.PointOfService.ControlState result = Microsoft.PointOfService.ControlState.Idle;
+                switch (n)
+                {
+                    case 3:
+                        result = Microsoft.PointOfService.ControlState.Busy;
+                        break;
+                    case 1:
+                        result = Microsoft.PointOfService.ControlState.Closed;
+                        break;
+                    case 4:
+                        result = Microsoft.PointOfService.ControlState.Error;
+                        break;
+                    case 2:
+                        result = Microsoft.PointOfService.ControlState.Idle;
+                        break;
+                    default:
+                        result = Microsoft.PointOfService.ControlState.Idle;
+                        break;
+                }
+                return result;
+            }
+        }
+        private event Microsoft.PointOfService.StatusUpdateEventHandler appSUEEvent;
+        private event Microsoft.PointOfService.DirectIOEventHandler appDIOEvent;
+        public override event Microsoft.PointOfService.DirectIOEventHandler DirectIOEvent
+        {
+            add
+            {
+				lock (this)
+                {
+					appDIOEvent = (Microsoft.PointOfService.DirectIOEventHandler)Delegate.Combine(appDIOEvent, value);
+                }
+            }
+            remove
+            {
+                lock (this)
+				{
+					appDIOEvent = (Microsoft.PointOfService.DirectIOEventHandler)Delegate.Remove(appDIOEvent, value);
+                }
+            }
+        }
+
+        public override event Microsoft.PointOfService.StatusUpdateEventHandler StatusUpdateEvent
+        {
+            add
+            {
+                lock (this)
+                {
+					appSUEEvent = (Microsoft.PointOfService.StatusUpdateEventHandler)System.Delegate.Combine(appSUEEvent, value);
+                }
+            }
+            remove
+            {
+                lock (this)
+                {
+					appSUEEvent = (Microsoft.PointOfService.StatusUpdateEventHandler)System.Delegate.Remove(appSUEEvent, value);
+                }
+            }
+        }
+        protected delegate int StatusUpdateEventCallback(int lEventParam1, IntPtr pCallbackParam);
+
+        private int inner_StatusUpdateEvent(int lEventParam1, IntPtr pCallbackParam)
+        {
+            Microsoft.PointOfService.StatusUpdateEventArgs args = new Microsoft.PointOfService.StatusUpdateEventArgs(lEventParam1);
+            Microsoft.PointOfService.StatusUpdateEventHandler handler = this.appSUEEvent;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+
+            return 0;
+        }
+        protected delegate int DirectIOEventCallback(int lEventParam1, ref int plEventParam2, ref IntPtr pstrEventParam1, IntPtr pCallbackParam);
+
+        private int inner_DirectIOEvent(int lEventParam1, ref int plEventParam2, ref IntPtr pstrEventParam1, IntPtr pCallbackParam)
+        {
+            string data = Marshal.PtrToStringUni(pstrEventParam1);
+            Microsoft.PointOfService.DirectIOEventArgs args = new Microsoft.PointOfService.DirectIOEventArgs(lEventParam1, plEventParam2, data);
+            Microsoft.PointOfService.DirectIOEventHandler handler = this.appDIOEvent;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+
+            return 0;
+        }
+        public override void UpdateStatistic(string name, object value)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                sb.Append(name);
+                sb.Append("=");
+                sb.Append(value.ToString());
+                string str = sb.ToString();
+                n = UpdateStatistics(str, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        public override void UpdateStatistics(Microsoft.PointOfService.StatisticCategories statistics, object value)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                if (statistics == Microsoft.PointOfService.StatisticCategories.All)
+                {
+                    sb.Append("");
+                }
+                else if (statistics == Microsoft.PointOfService.StatisticCategories.Manufacturer)
+                {
+                    sb.Append("M_");
+                }
+                else
+                {
+                    sb.Append("U_");
+                }
+                sb.Append("=");
+                sb.Append(value.ToString());
+                string str = sb.ToString();
+                n = UpdateStatistics(str, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        public override void UpdateStatistics(Microsoft.PointOfService.Statistic[] statistics)
+        {
+            lock (this)
+            {
+                this.CheckOpen();
+                int n;
+                int rcex = 0;
+                System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                int i;
+                for (i = 0; i < statistics.Length; i++)
+                {
+                    if (i != 0)
+                    {
+                        sb.Append(",");
+                    }
+                    sb.Append(statistics[i].Name);
+                    sb.Append("=");
+                    sb.Append(statistics[i].Value);
+                }
+                string str = sb.ToString();
+                n = UpdateStatistics(str, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        public override Microsoft.PointOfService.CompareFirmwareResult CompareFirmwareVersion(string firmwareFileName)
+        {
+            lock (this)
+            {
+                int n;
+                int rcex = 0;
+                int lResult = 0;
+                this.CheckOpenClaimEnabled();
+                n = CompareFirmwareVersion(firmwareFileName, out lResult, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+                Microsoft.PointOfService.CompareFirmwareResult result = Microsoft.PointOfService.CompareFirmwareResult.Unknown;
+                switch (lResult)
+                {
+                    case (int)Microsoft.PointOfService.CompareFirmwareResult.Different:
+                        result = Microsoft.PointOfService.CompareFirmwareResult.Different;
+                        break;
+                    case (int)Microsoft.PointOfService.CompareFirmwareResult.Newer:
+                        result = Microsoft.PointOfService.CompareFirmwareResult.Newer;
+                        break;
+                    case (int)Microsoft.PointOfService.CompareFirmwareResult.Older:
+                        result = Microsoft.PointOfService.CompareFirmwareResult.Older;
+                        break;
+                    case (int)Microsoft.PointOfService.CompareFirmwareResult.Same:
+                        result = Microsoft.PointOfService.CompareFirmwareResult.Same;
+                        break;
+                    case (int)Microsoft.PointOfService.CompareFirmwareResult.Unknown:
+                        result = Microsoft.PointOfService.CompareFirmwareResult.Unknown;
+                        break;
+                    default:
+                        result = Microsoft.PointOfService.CompareFirmwareResult.Unknown;
+                        break;
+                }
+                return result;
+            }
+        }
+        public override void UpdateFirmware(string firmwareFileName)
+        {
+            lock (this)
+            {
+                this.CheckOpenClaimEnabled();
+                int n;
+                int rcex = 0;
+                n = UpdateFirmware(firmwareFileName, out rcex, this.DLLHandler);
+                if (n != 0)
+                {
+                    throw this.CreatePosControlException(n, rcex);
+                }
+            }
+        }
+        #endregion
+        #region メソッド
+        private string GetPropertyStringImpl(int id, string strValue, IntPtr dllhandler)
+        {
+            string result = "";
+            IntPtr strValuePtr;
+            strValuePtr = new System.IntPtr();
+            GetPropertyString(id, ref strValuePtr, dllhandler);
+
+            string text = System.Runtime.InteropServices.Marshal.PtrToStringUni(strValuePtr);
+            result = text;
+            DeleteBSTRBuffer(ref strValuePtr, dllhandler);
+            return result;
+        }
+        #endregion
+
+        private const string DeviceCategory = "CashDrawer";
+        private IntPtr DLLHandler;
+        private bool bOpened;
+        private bool bClaimed;
+        private bool bEnabled;
+        private StatusUpdateEventCallback StatusUpdateFuncPointer = null;
+        private DirectIOEventCallback DirectioFuncPointer = null;
+        #region CheckOpen関連
+        public void CheckOpen()
+        {
+            if (!bOpened)
+            {
+                throw new Microsoft.PointOfService.PosControlException("not opened", Microsoft.PointOfService.ErrorCode.Closed);
+            }
+        }
+        public void CheckOpenClaim()
+        {
+            this.CheckOpen();
+            if (!bClaimed)
+            {
+                throw new Microsoft.PointOfService.PosControlException("not claimed", Microsoft.PointOfService.ErrorCode.NotClaimed);
+            }
+        }
+        public void CheckOpenEnabled()
+        {
+            this.CheckOpen();
+            if (!bEnabled)
+            {
+                throw new Microsoft.PointOfService.PosControlException("not enabled", Microsoft.PointOfService.ErrorCode.Disabled);
+            }
+        }
+        public void CheckOpenClaimEnabled()
+        {
+            this.CheckOpenClaim();
+            if (!bEnabled)
+            {
+                throw new Microsoft.PointOfService.PosControlException("not enabled", Microsoft.PointOfService.ErrorCode.Disabled);
+            }
+        }
+        #endregion
+
+        public Microsoft.PointOfService.PosControlException CreatePosControlException(int errorcode, int extendcode)
+        {
+            string str;
+            str = "";
+            int n = GetErrorMessageLen(DLLHandler);
+            System.Text.StringBuilder msg2 = new System.Text.StringBuilder(n);
+            msg2.Length = n;
+            GetErrorMessage(msg2, DLLHandler);
+            if (msg2 != null)
+            {
+                str = msg2.ToString();
+            }
+            else
+            {
+                str = errorcode.ToString() + ":" + extendcode.ToString();
+            }
+
+            return new Microsoft.PointOfService.PosControlException(str, WrapperUtility.ConvertErrorCode(errorcode), extendcode);
+        }
+    }
+}

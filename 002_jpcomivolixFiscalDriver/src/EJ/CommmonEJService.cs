@@ -1,0 +1,2468 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Text;
+using Microsoft.PointOfService;
+
+namespace jp.co.mivolix.FiscalDriver.EJ
+{
+    //------------------------------------------------------
+    [ServiceObject(Microsoft.PointOfService.DeviceType.ElectronicJournal, "MIVOLIX ElectronicJournal", "MIVOLIX FiscalDriver For ElectronicJournal", 112, 30)]
+    public class CommmonEJService : Microsoft.PointOfService.ElectronicJournal
+    {
+
+
+        #region Default Implementation
+
+        private const string DeviceCategory = "ElectronicJournal";
+
+        // DLL Handle
+        private IntPtr DLLHandler;
+
+        private bool bOpened = false;
+        private bool bClaimed = false;
+        private bool bEnabled = false;
+
+        private StatusUpdateEventCallback StatusUpdateFuncPointer;
+        private DirectIOEventCallback DirectioFuncPointer;
+        private DataEventCallback DataFuncPointer;
+        private ErrorEventCallback ErrorFuncPointer;
+        private OutputCompleteEventCallback OutputCompleteFuncPointer;
+
+
+        public CommmonEJService()
+        {
+            this.DLLHandler = new IntPtr();
+        }
+
+        [DllImport("kernel32",
+             CharSet = CharSet.Unicode,
+            EntryPoint = "LoadLibrary",  // This the function we use to load DLLs manually
+            SetLastError = true)]
+        static extern IntPtr LoadLibrary(string librayName);
+
+        //----DLL Funciton Prototype Definition--------
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern IntPtr OpenServiceDLL(String DeviceClass, String DeviceName, String installpath, out int lRCEX);
+
+
+        #region DLL Imports
+        // SO BASIC FUNCTIONS
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int CheckHealth(int Level, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int Claim(int Timeout, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int ClearError(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int ClearInput(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int ClearOutput(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int Close(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int COFreezeEvents(int Freeze, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int CompareFirmwareVersion(String FirmwareFileName,
+                                                  out int lResult, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int DirectIO(int Command, ref int pData,
+                                              int ObjectType, out IntPtr pString,
+                                              int ObjectLength, out int lRCEX, IntPtr dllhandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern void GetPropertyNumber(int PropIndex, out int lValue, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern void
+            GetPropertyString(int PropIndex, ref IntPtr pBuffer, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int Release(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int ResetStatistics(String StatisticsBuffer, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int RetrieveStatistics(String StatisticsData, ref IntPtr pBuffer, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int SetPropertyNumber(int PropIndex, int Number, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int SetPropertyString(int PropIndex, String String, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int UpdateFirmware(String FirmwareFileName, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int UpdateStatistics(String StatisticsBuffer, out int lRCEX, IntPtr dllHandle);
+
+        //----EJ------
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int CancelPrintContent(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int CancelQueryContent(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int EraseMedium(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int ResumePrintContent(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int ResumeQueryContent(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int SuspendPrintContent(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern int SuspendQueryContent(out int lRCEX, IntPtr dllHandle);
+
+        // EJ LEVEL 2
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int AddMarker(String strMarker, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int InitializeMedium(String strMediumID, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int PrintContent(String strFromMarker,
+                        String strToMarker, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int PrintContentFile(String strFileName, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int QueryContent(String strFileName, String strFromMarker,
+                         String strToMarker, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int RetrieveCurrentMarker(int lMarkerType, ref IntPtr pBuffer, out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int RetrieveMarker(int lMarkerType, int lSessionNumber,
+                                  int lSocumentNumber, ref IntPtr pBuffer,
+                                    out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int RetrieveMarkerByDateTime(int lMarkerType, String strDateTime,
+                                     String strMarkerNumber, ref IntPtr pBuffer,
+                                      out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int RetrieveMarkersDateTime(String strMarker, ref IntPtr pBuffer, out int lRCEX, IntPtr dllHandle);
+        //----EJ------
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern long GetMediumSize(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern long GetMediumFreeSpace(out int lRCEX, IntPtr dllHandle);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern void SetErrorResponse(int lResponse, IntPtr dllHandle);
+
+
+        //----Frame Module Functions--------
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern void
+            InitFrameModule(int lDriverType, IntPtr dllHandle);
+
+
+        //----------------------------------------
+        //---------Set Event Callback Method------
+        //----------------------------------------
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern void RegisterDataEventCallback(DataEventCallback pCallbackMethod, IntPtr
+                            objCallbackClass);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern void RegisterDirectIOEventCallback(DirectIOEventCallback pCallbackMethod,
+                                 IntPtr objCallbackClass);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern void RegisterErrorEventCallback(ErrorEventCallback pCallbackMethod,
+                                 IntPtr objCallbackClass);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern void
+            RegisterOutputCompleteEventCallback(OutputCompleteEventCallback pCallbackMethod,
+                                 IntPtr objCallbackClass);
+        [DllImport("ElectronicJournalNativeAccess.dll")]
+        protected static extern void RegisterStatusUpdateEventCallback(StatusUpdateEventCallback
+                                  pCallbackMethod, IntPtr objCallbackClass);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern void DeleteBSTRBuffer(ref IntPtr pBuffer, IntPtr dllhandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int GetErrorMessage(StringBuilder message, IntPtr dllhandle);
+        [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int GetErrorMessageLen(IntPtr dllhandle);
+        #endregion
+
+        // SO PUBLIC METHODS
+        //------------Method---------------
+        public override void AddMarker(String marker)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = AddMarker(marker, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+
+
+        }
+
+        public override bool AsyncMode
+        {
+            get
+            {
+                CheckOpen();
+
+                int intAsync = 0;
+
+                GetPropertyNumber(26001,
+                    out intAsync,
+                    DLLHandler);
+
+                if (intAsync == 0) return false;
+                else return true;
+            }
+
+            set
+            {
+                lock (this)
+                {
+                    int intAsync, retval, lRCEX;
+
+                    intAsync = 0; lRCEX = 0;
+
+                    if (value == true) intAsync = 1;
+
+                    retval = SetPropertyNumber(26001, intAsync,
+                                        out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override bool AutoDisable
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(10,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+
+            set
+            {
+                lock (this)
+                {
+                    int intValue, retval, lRCEX;
+
+                    intValue = 0; lRCEX = 0;
+
+                    if (value == true) intValue = 1;
+
+                    retval = SetPropertyNumber(10,
+                                        intValue, out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override void CancelPrintContent()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = CancelPrintContent(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void CancelQueryContent()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = CancelQueryContent(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override bool CapAddMarker
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26501,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapErasableMedium
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26502,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapCompareFirmwareVersion
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(504,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapUpdateFirmware
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(505,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapInitializeMedium
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26503,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapMediumIsAvailable
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26504,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapPrintContent
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26505,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapPrintContentFile
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26506,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapRetrieveCurrentMarker
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26507,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapRetrieveMarker
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26508,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapRetrieveMarkerByDateTime
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26509,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapRetrieveMarkersDateTime
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26510,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override ElectronicJournalStations CapStation
+        {
+            get
+            {
+                CheckOpen();
+
+                int intStation = 0;
+
+                GetPropertyNumber(26511,
+                    out intStation,
+                    DLLHandler);
+
+                ElectronicJournalStations station = ElectronicJournalStations.Journal;
+
+                if ((intStation & 0x04) == 0x04)
+                {
+                    station = ElectronicJournalStations.Slip;
+                }
+                else if ((intStation & 0x02) == 0x02)
+                {
+                    station = ElectronicJournalStations.Receipt;
+                }
+                else if ((intStation & 0x01) == 0x01)
+                {
+                    station = ElectronicJournalStations.Journal;
+                }
+
+                return station;
+            }
+        }
+
+        public override bool CapStorageEnabled
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26512,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapSuspendPrintContent
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26513,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapSuspendQueryContent
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26514,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapWatermark
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26515,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override void ClearInput()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = ClearInput(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void ClearOutput()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = ClearOutput(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override Int32 DataCount
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(12,
+                    out intValue,
+                    DLLHandler);
+
+                return intValue;
+            }
+        }
+
+        public override bool DataEventEnabled
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(2,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+
+            set
+            {
+                lock (this)
+                {
+                    int intValue, retval, lRCEX;
+
+                    intValue = 0; lRCEX = 0;
+
+                    if (value == true) intValue = 1;
+
+                    retval = SetPropertyNumber(2,
+                                        intValue, out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override void EraseMedium()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = EraseMedium(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override bool FlagWhenIdle
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26002,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+
+            set
+            {
+                lock (this)
+                {
+                    int intValue, retval, lRCEX;
+
+                    intValue = 0; lRCEX = 0;
+
+                    if (value == true) intValue = 1;
+
+                    retval = SetPropertyNumber(26002,
+                                        intValue, out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override void InitializeMedium(String mediumId)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval;
+                int lRCEX;
+
+                retval = InitializeMedium(mediumId, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override Decimal MediumFreeSpace
+        {
+            get
+            {
+                this.CheckOpenClaimEnabled();
+
+                long llValue = 0;
+
+                int lRCEX;
+
+                llValue = GetMediumFreeSpace(out lRCEX, DLLHandler);
+
+                return new Decimal(llValue);
+            }
+        }
+
+        public override String MediumId
+        {
+            get
+            {
+                this.CheckOpenClaimEnabled();
+
+                String strValue = GetPropertyStringImpl(1026001,
+                        "",
+                        DLLHandler);
+
+                if (strValue != null)
+                    return strValue;
+                else return "";
+            }
+        }
+
+        public override bool MediumIsAvailable
+        {
+            get
+            {
+                this.CheckOpenClaimEnabled();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26003,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override Decimal MediumSize
+        {
+            get
+            {
+                this.CheckOpenClaimEnabled();
+
+                long llValue = 0;
+
+                int lRCEX;
+
+                llValue = GetMediumSize(out lRCEX, DLLHandler);
+
+                return new Decimal(llValue);
+            }
+        }
+
+        public override Int32 OutputId
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(5,
+                    out intValue,
+                    DLLHandler);
+
+                return intValue;
+            }
+        }
+
+        public override void PrintContent(String fromMarker, String toMarker)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = PrintContent(fromMarker, toMarker, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void PrintContentFile(String fileName)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = PrintContentFile(fileName, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void QueryContent(String fileName, String fromMarker, String toMarker)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = QueryContent(fileName, fromMarker, toMarker, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void ResumePrintContent()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = ResumePrintContent(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void ResumeQueryContent()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = ResumeQueryContent(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+
+        }
+
+        public override String RetrieveCurrentMarker(MarkerType markerType)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int lMarkerType;
+                int retval;
+                int lRCEX;
+                IntPtr pBuffer = new IntPtr();
+                String strRetVal = "";
+                String strResult;
+
+                switch (markerType)
+                {
+                    case MarkerType.Document:
+                        lMarkerType = 3;
+                        break;
+                    case MarkerType.Head:
+                        lMarkerType = 4;
+                        break;
+                    case MarkerType.SessionBegin:
+                        lMarkerType = 1;
+                        break;
+                    case MarkerType.SessionEnd:
+                        lMarkerType = 2;
+                        break;
+                    case MarkerType.Tail:
+                        lMarkerType = 5;
+                        break;
+                    default:
+                        lMarkerType = 0;
+                        break;
+                }
+
+                strRetVal = "";
+
+                retval = RetrieveCurrentMarker(lMarkerType, ref pBuffer, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+                else
+                {
+                    strResult = Marshal.PtrToStringUni(pBuffer);
+                    strRetVal = strResult;
+                    DeleteBSTRBuffer(ref pBuffer, DLLHandler);
+                }
+
+                return strRetVal;
+            }
+        }
+
+        public override String RetrieveMarker(MarkerType markerType, int sessionNumber, int documentNumber)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int lMarkerType;
+                int retval;
+                int lRCEX;
+                IntPtr pBuffer = new IntPtr();
+                String strRetVal = "";
+                String strResult;
+
+                switch (markerType)
+                {
+                    case MarkerType.Document:
+                        lMarkerType = 3;
+                        break;
+                    case MarkerType.Head:
+                        lMarkerType = 4;
+                        break;
+                    case MarkerType.SessionBegin:
+                        lMarkerType = 1;
+                        break;
+                    case MarkerType.SessionEnd:
+                        lMarkerType = 2;
+                        break;
+                    case MarkerType.Tail:
+                        lMarkerType = 5;
+                        break;
+                    default:
+                        lMarkerType = 0;
+                        break;
+                }
+
+                strRetVal = "";
+
+                retval = RetrieveMarker(lMarkerType, sessionNumber, documentNumber, ref pBuffer, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+                else
+                {
+                    strResult = Marshal.PtrToStringUni(pBuffer);
+                    strRetVal = strResult;
+                    DeleteBSTRBuffer(ref pBuffer, DLLHandler);
+                }
+
+                return strRetVal;
+            }
+        }
+
+        public override String RetrieveMarkerByDateTime(MarkerType markerType,
+                            String dateTime, String markerNumber)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int lMarkerType;
+                int retval;
+                int lRCEX;
+                IntPtr pBuffer = new IntPtr();
+                String strRetVal = "";
+                String strResult;
+
+                switch (markerType)
+                {
+                    case MarkerType.Document:
+                        lMarkerType = 3;
+                        break;
+                    case MarkerType.Head:
+                        lMarkerType = 4;
+                        break;
+                    case MarkerType.SessionBegin:
+                        lMarkerType = 1;
+                        break;
+                    case MarkerType.SessionEnd:
+                        lMarkerType = 2;
+                        break;
+                    case MarkerType.Tail:
+                        lMarkerType = 5;
+                        break;
+                    default:
+                        lMarkerType = 0;
+                        break;
+                }
+
+                strRetVal = "";
+
+                retval = RetrieveMarkerByDateTime(lMarkerType, dateTime, markerNumber,
+                                        ref pBuffer, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+                else
+                {
+                    strResult = Marshal.PtrToStringUni(pBuffer);
+                    strRetVal = strResult;
+                    DeleteBSTRBuffer(ref pBuffer, DLLHandler);
+                }
+
+                return strRetVal;
+            }
+        }
+
+        public override String RetrieveMarkersDateTime(String marker)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval;
+                int lRCEX;
+                String strRetVal = "";
+                IntPtr pBuffer = new IntPtr();
+                String strResult;
+
+                retval = RetrieveMarkersDateTime(marker, ref pBuffer, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+                else
+                {
+                    strResult = Marshal.PtrToStringUni(pBuffer);
+                    strRetVal = strResult;
+                    DeleteBSTRBuffer(ref pBuffer, DLLHandler);
+                }
+
+                return strRetVal;
+            }
+        }
+
+        public override ElectronicJournalStations Station
+        {
+            get
+            {
+                CheckOpen();
+
+                int lStation = 0;
+
+                GetPropertyNumber(26004,
+                    out lStation,
+                    DLLHandler);
+
+                if (lStation == 4)
+                {
+                    return ElectronicJournalStations.Slip;
+                }
+                else if (lStation == 2)
+                {
+                    return ElectronicJournalStations.Receipt;
+                }
+                else
+                {
+                    return ElectronicJournalStations.Journal;
+                }
+            }
+
+            set
+            {
+                lock (this)
+                {
+                    int lValue, retval, lRCEX;
+
+                    lValue = 1; lRCEX = 0;
+
+                    if (value == ElectronicJournalStations.Slip)
+                    {
+                        lValue = 4;
+                    }
+                    else if (value == ElectronicJournalStations.Receipt)
+                    {
+                        lValue = 2;
+                    }
+                    else
+                    {
+                        lValue = 1;
+                    }
+
+                    retval = SetPropertyNumber(26004,
+                                        lValue, out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override bool StorageEnabled
+        {
+            get
+            {
+                this.CheckOpenClaimEnabled();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26005,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int intValue, retval, lRCEX;
+
+                    intValue = 0; lRCEX = 0;
+
+                    if (value == true) intValue = 1;
+
+                    retval = SetPropertyNumber(26005,
+                                        intValue, out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override void SuspendPrintContent()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = SuspendPrintContent(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void SuspendQueryContent()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = SuspendQueryContent(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override bool Suspended
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26006,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool Watermark
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(26007,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+
+            set
+            {
+                lock (this)
+                {
+                    int intValue, retval, lRCEX;
+
+                    intValue = 0; lRCEX = 0;
+
+                    if (value == true) intValue = 1;
+
+                    retval = SetPropertyNumber(26007,
+                                        intValue, out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override PowerReporting CapPowerReporting
+        {
+            get
+            {
+                CheckOpen();
+
+                int iValue = 0;
+
+                GetPropertyNumber(
+                    501,
+                    out iValue, this.DLLHandler);
+
+                switch (iValue)
+                {
+                    case 2:
+                        return PowerReporting.Advanced;
+
+                    case 1:
+                        return PowerReporting.Standard;
+
+                    case 0:
+                    default:
+                        return PowerReporting.None;
+                }
+            }
+        }
+
+        public override bool CapStatisticsReporting
+        {
+            get
+            {
+                CheckOpen();
+
+                int iValue = 0;
+
+                GetPropertyNumber(
+                    502,
+                    out iValue, this.DLLHandler);
+
+                if (iValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override bool CapUpdateStatistics
+        {
+            get
+            {
+                CheckOpen();
+
+                int iValue = 0;
+
+                GetPropertyNumber(
+                    503,
+                    out iValue, this.DLLHandler);
+
+                if (iValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override String CheckHealth(HealthCheckLevel level)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int intLevel, retval;
+                int lRCEX;
+                String strRetVal = "";
+
+                intLevel = 1;
+
+                switch (level)
+                {
+                    case HealthCheckLevel.Internal: intLevel = 1; break;
+                    case HealthCheckLevel.External: intLevel = 2; break;
+                    case HealthCheckLevel.Interactive: intLevel = 3; break;
+                    default:
+                        intLevel = 1;
+                        break;
+                }
+
+                retval = CheckHealth(intLevel, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+                else
+                {
+                    strRetVal = this.CheckHealthText;
+                }
+
+                return strRetVal;
+            }
+        }
+
+        public override String CheckHealthText
+        {
+            get
+            {
+                CheckOpen();
+
+                String strValue = GetPropertyStringImpl(1000001,
+                        "",
+                        DLLHandler);
+
+                if (strValue != null) return strValue;
+                else return "";
+            }
+        }
+
+        public override void Claim(int timeout)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = Claim(timeout, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+
+                this.bClaimed = true;
+            }
+        }
+
+        public override bool Claimed
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(1,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+        }
+
+        public override void Close()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = Close(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+
+                this.bEnabled = false;
+                this.bClaimed = false;
+                this.bOpened = false;
+            }
+        }
+
+        public override String DeviceDescription
+        {
+            get
+            {
+                String strValue = GetPropertyStringImpl(1000002,
+                        "",
+                        DLLHandler);
+
+                if (strValue != null) return strValue;
+                else return "";
+            }
+        }
+
+        public override bool DeviceEnabled
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(3,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int intValue, retval, lRCEX;
+
+                    intValue = 0; lRCEX = 0;
+
+                    if (value == true) intValue = 1;
+
+                    retval = SetPropertyNumber(3,
+                                        intValue, out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+
+                    if (value == true) this.bEnabled = true;
+                    else this.bEnabled = false;
+                }
+            }
+
+        }
+
+        public override String DeviceName
+        {
+            get
+            {
+                String strValue = GetPropertyStringImpl(1000003,
+                        "",
+                        DLLHandler);
+
+                if (strValue != null) return strValue;
+                else return "";
+            }
+        }
+
+        public override DirectIOData DirectIO(int command,
+            int data, Object obj)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+                DirectIOData dirioData;
+                String pstrTemp;
+                byte[] pbinTemp;
+
+                if (obj is String)
+                {
+                    pstrTemp = (String)obj;
+                    IntPtr pPlrpstrString = Marshal.StringToHGlobalUni(pstrTemp);
+
+                    retval = DirectIO(command, ref data, 2, out pPlrpstrString, pstrTemp.Length, out lRCEX, DLLHandler);
+                }
+                else if (obj is byte[])
+                {
+                    pbinTemp = (byte[])obj;
+                    IntPtr pPlrpbinBuffer;
+                    int iTempByteSize;
+                    if (pbinTemp.Length > 0)
+                    {
+                        iTempByteSize = System.Runtime.InteropServices.Marshal.SizeOf(pbinTemp[0]) * pbinTemp.Length;
+                        pPlrpbinBuffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(iTempByteSize);
+                        System.Runtime.InteropServices.Marshal.Copy(pbinTemp, 0, pPlrpbinBuffer, pbinTemp.Length);
+                    }
+                    else
+                    {
+                        pPlrpbinBuffer = System.IntPtr.Zero;
+                    }
+                    retval = DirectIO(command, ref data,
+                         1, out pPlrpbinBuffer, pbinTemp.Length, out lRCEX, DLLHandler);
+                }
+                else
+                    throw new PosControlException("The 3rd parameter is illegal.",
+                                    ErrorCode.Failure);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+                else
+                {
+                    dirioData = new DirectIOData(data, obj);
+                }
+
+                return dirioData;
+            }
+        }
+
+        public override bool FreezeEvents
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(4,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 0) return false;
+                else return true;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int intValue, retval, lRCEX;
+
+                    intValue = 0; lRCEX = 0;
+
+                    if (value == true) intValue = 1;
+
+                    retval = SetPropertyNumber(4,
+                                        intValue, out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override void Open()
+        {
+            lock (this)
+            {
+                if (this.bOpened == true)
+                    throw new
+                        PosControlException("already opened", ErrorCode.Illegal);
+                try
+                {
+                    //----Get Install folder and Logical Name from Registory
+                    String strLogicalName =
+                            base.GetConfigurationProperty("LogicalName");
+                    String strInstallpath =
+                            base.GetConfigurationProperty("InstallFolderPath");
+                    int retval = 0;
+
+
+                    //---Open Native Handle-----
+                    retval = 0;
+                    this.DLLHandler = OpenServiceDLL(DeviceCategory,
+                                    strLogicalName,
+                                    strInstallpath,
+                                    out retval);
+
+                    if (this.DLLHandler == IntPtr.Zero)
+                    {
+                        throw new
+                            PosControlException("Could not get handle",
+                            ErrorCode.Failure);
+                    }
+                    //---Set Event callback funcitons
+                    StatusUpdateFuncPointer = new
+                        StatusUpdateEventCallback(inner_StatusUpdateEvent);
+                    DirectioFuncPointer = new
+                        DirectIOEventCallback(inner_DirectIOEvent);
+                    DataFuncPointer = new
+                        DataEventCallback(inner_DataEvent);
+                    ErrorFuncPointer = new
+                        ErrorEventCallback(inner_ErrorEvent);
+                    OutputCompleteFuncPointer = new
+                        OutputCompleteEventCallback(inner_OutputCompleteEvent);
+
+                    RegisterStatusUpdateEventCallback(StatusUpdateFuncPointer, DLLHandler);
+                    RegisterDirectIOEventCallback(DirectioFuncPointer, DLLHandler);
+                    RegisterDataEventCallback(DataFuncPointer, DLLHandler);
+                    RegisterErrorEventCallback(ErrorFuncPointer, DLLHandler);
+                    RegisterOutputCompleteEventCallback(OutputCompleteFuncPointer, DLLHandler);
+                    this.bOpened = true;
+                }
+                catch (Exception ex)
+                {
+                    throw
+                        new PosControlException(ex.Message, ErrorCode.NoService);
+                }
+            }
+
+        }
+
+        public override PowerNotification PowerNotify
+        {
+            get
+            {
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(13,
+                    out intValue,
+                    DLLHandler);
+
+                if (intValue == 1) return PowerNotification.Enabled;
+                else return PowerNotification.Disabled;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int intValue, retval, lRCEX;
+
+                    intValue = 0; lRCEX = 0;
+
+                    if (value == PowerNotification.Enabled) intValue = 1;
+
+                    retval = SetPropertyNumber(13,
+                                        intValue, out lRCEX, DLLHandler);
+
+                    if (retval != (int)ErrorCode.Success)
+                    {
+                        throw CreatePosControlException(retval, lRCEX);
+                    }
+
+                }
+            }
+        }
+
+        public override PowerState PowerState
+        {
+            get
+            {
+                CheckOpen();
+
+                int iValue = 0;
+
+                GetPropertyNumber(14,
+                    out iValue,
+                    DLLHandler);
+
+                switch (iValue)
+                {
+                    case 2002:
+                        return PowerState.Off;
+
+                    case 2004:
+                        return PowerState.OffOffline;
+
+                    case 2001:
+                        return PowerState.Online;
+
+                    case 2000:
+                    default:
+                        return PowerState.Unknown;
+                }
+            }
+            //-----no set property------
+        }
+
+        public override void Release()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = Release(out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+
+                this.bClaimed = false;
+            }
+        }
+
+        public override void ResetStatistic(String statistic)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval = 0;
+                int lRCEX;
+
+                retval = ResetStatistics(statistic, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void ResetStatistics(String[] statistics)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                StringBuilder stringBuilder = new StringBuilder();
+                int i; int retval; int lRCEX;
+
+                for (i = 0; i < statistics.Length; i++)
+                {
+                    if (i != 0) stringBuilder.Append(",");
+
+                    stringBuilder.Append(statistics[i]);
+                }
+
+                lRCEX = 0;
+
+                retval = ResetStatistics(stringBuilder.ToString(), out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void ResetStatistics(StatisticCategories statistics)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                String strStatCategories;
+                int retval, lRCEX;
+
+                strStatCategories = "";
+
+                if (statistics == StatisticCategories.All)
+                    strStatCategories = "";
+                else if (statistics == StatisticCategories.Manufacturer)
+                    strStatCategories = "M_";
+                else
+                    strStatCategories = "U_";
+
+                lRCEX = 0;
+
+                retval = ResetStatistics(strStatCategories, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override void ResetStatistics()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval, lRCEX;
+
+                lRCEX = 0;
+
+                retval = ResetStatistics("", out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+            }
+        }
+
+        public override String RetrieveStatistic(String statistic)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int lRCEX;
+                String strParam, strRetVal;
+                IntPtr pPlrpstrBuffer;
+                String strResult;
+                int retval;
+
+                lRCEX = 0;
+
+                strParam = statistic;
+                strRetVal = "";
+                pPlrpstrBuffer = new IntPtr();
+
+                retval = RetrieveStatistics(strParam, ref pPlrpstrBuffer, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+                else
+                {
+                    strResult = Marshal.PtrToStringUni(pPlrpstrBuffer);
+                    strRetVal = strResult;
+                    DeleteBSTRBuffer(ref pPlrpstrBuffer, DLLHandler);
+                }
+
+                return strRetVal;
+            }
+
+        }
+
+        public override String RetrieveStatistics(String[] statistics)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                StringBuilder stringBuilder = new StringBuilder();
+                int i, retval, lRCEX;
+
+                for (i = 0; i < statistics.Length; i++)
+                {
+                    if (i != 0) stringBuilder.Append(",");
+
+                    stringBuilder.Append(statistics[i]);
+                }
+
+                lRCEX = 0;
+
+                String strParam = stringBuilder.ToString();
+                String strRetVal = "";
+                IntPtr pPlrpstrBuffer = new IntPtr();
+                String strResult;
+
+                retval = RetrieveStatistics(strParam, ref pPlrpstrBuffer, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+
+                strResult = Marshal.PtrToStringUni(pPlrpstrBuffer);
+                strRetVal = strResult;
+                DeleteBSTRBuffer(ref pPlrpstrBuffer, DLLHandler);
+
+
+                return strRetVal;
+            }
+
+        }
+
+        public override String RetrieveStatistics(StatisticCategories statistics)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                String strStatCategories;
+                int retval, lRCEX;
+                IntPtr pPlrpstrBuffer;
+
+
+                strStatCategories = "";
+                pPlrpstrBuffer = new IntPtr();
+
+                if (statistics == StatisticCategories.All)
+                    strStatCategories = "";
+                else if (statistics == StatisticCategories.Manufacturer)
+                    strStatCategories = "M_";
+                else
+                    strStatCategories = "U_";
+
+                lRCEX = 0;
+                String strRetVal = "";
+                String strResult;
+
+                retval = RetrieveStatistics(strStatCategories, ref pPlrpstrBuffer, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+
+                strResult = Marshal.PtrToStringUni(pPlrpstrBuffer);
+                strRetVal = strResult;
+                DeleteBSTRBuffer(ref pPlrpstrBuffer, DLLHandler);
+
+
+                return strRetVal;
+            }
+        }
+
+        public override String RetrieveStatistics()
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int retval, lRCEX;
+                String strResult;
+                IntPtr pPlrpstrBuffer = new IntPtr();
+
+                strResult = "";
+
+                lRCEX = 0;
+
+                retval = RetrieveStatistics("", ref pPlrpstrBuffer, out lRCEX, DLLHandler);
+
+                if (retval != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(retval, lRCEX);
+                }
+
+                strResult = Marshal.PtrToStringUni(pPlrpstrBuffer);
+                DeleteBSTRBuffer(ref pPlrpstrBuffer, DLLHandler);
+
+                return strResult;
+            }
+        }
+
+        public override String ServiceObjectDescription
+        {
+            get
+            {
+                String strValue = GetPropertyStringImpl(1000004,
+                        "",
+                        DLLHandler);
+
+                if (strValue != null) return strValue;
+                else return "";
+            }
+        }
+
+        public override ControlState State
+        {
+            get
+            {
+                if (this.bOpened == false) return ControlState.Closed;
+
+                CheckOpen();
+
+                int intValue = 0;
+
+                GetPropertyNumber(9,
+                    out intValue,
+                    DLLHandler);
+
+                ControlState state = ControlState.Idle;
+                switch (intValue)
+                {
+                    case 3:
+                        state = ControlState.Busy;
+                        break;
+                    case 1:
+                        state = ControlState.Closed;
+                        break;
+                    case 4:
+                        state = ControlState.Error;
+                        break;
+                    case 2:
+                        state = ControlState.Idle;
+                        break;
+                    default:
+                        state = ControlState.Idle;
+                        break;
+                }
+                return state;
+            }
+        }
+
+        //-------------- EVENT RELATED METHODS-----------
+        /*
+         * This event should be raised by device service object after
+         * the occurrence of an error condition while attempting an
+         * operation with the device.
+         * This event should not be raised without the corresponding verbs being
+         * invoked first, as this event is an indication that a verb has completed
+         * abnormally. In addition to the standard exceptions.
+         */
+        //------------When Data comes from device----------
+        private event Microsoft.PointOfService.StatusUpdateEventHandler appSUEEvent;
+        private event Microsoft.PointOfService.DirectIOEventHandler appDIOEvent;
+        private event Microsoft.PointOfService.DataEventHandler appDataEvent;
+        private event Microsoft.PointOfService.DeviceErrorEventHandler appErroEvent;
+        private event Microsoft.PointOfService.OutputCompleteEventHandler appOpCEvent;
+
+        //-------------- EVENT RELATED METHODS-----------
+
+        public override event DataEventHandler DataEvent
+        {
+            add { appDataEvent += value; }
+            remove { appDataEvent -= value; }
+        }
+
+
+        public override event DeviceErrorEventHandler ErrorEvent
+        {
+            add { appErroEvent += value; }
+            remove { appErroEvent -= value; }
+        }
+        public override event OutputCompleteEventHandler OutputCompleteEvent
+        {
+            add { appOpCEvent += value; }
+            remove { appOpCEvent -= value; }
+        }
+
+        public override event DirectIOEventHandler DirectIOEvent
+        {
+            add { appDIOEvent += value; }
+            remove { appDIOEvent -= value; }
+        }
+        public override event StatusUpdateEventHandler StatusUpdateEvent
+        {
+            add { appSUEEvent += value; }
+            remove { appSUEEvent -= value; }
+        }
+
+
+        //-------------------------------
+        /*===============================*/
+
+        protected delegate void
+            DataEventCallback(System.Int32 lEventParam1, System.IntPtr pCallbackParam);
+
+        private void inner_DataEvent(int lEventParam1,
+                        IntPtr pCallbackParam)
+        {
+            DataEventArgs args = new DataEventArgs(lEventParam1);
+            if (appDataEvent != null)
+                appDataEvent(this, args);
+        }
+
+        protected delegate void ErrorEventCallback(System.Int32 lEventParam1,
+            System.Int32 lEventParam2, System.Int32 lEventParam3,
+            [MarshalAs(UnmanagedType.I4)] ref System.Int32 pErrorResponse,
+            System.IntPtr pCallbackParam);
+
+        private void inner_ErrorEvent(System.Int32 lEventParam1,
+            System.Int32 lEventParam2, System.Int32 lEventParam3,
+            [MarshalAs(UnmanagedType.I4)] ref System.Int32 pErrorResponse,
+            System.IntPtr pCallbackParam)
+        {
+            ErrorLocus el = 0;
+            ErrorResponse er = 0;
+
+            switch (lEventParam3)
+            {
+                case 2:
+                    el = ErrorLocus.Input;
+                    break;
+                case 3:
+                    el = ErrorLocus.InputData;
+                    break;
+                case 1:
+                    el = ErrorLocus.Output;
+                    break;
+            }
+
+            switch (pErrorResponse)
+            {
+                case 12:
+                    er = ErrorResponse.Clear;
+                    break;
+                case 13:
+                    er = ErrorResponse.ContinueInput;
+                    break;
+                case 11:
+                    er = ErrorResponse.Retry;
+                    break;
+            }
+
+            Microsoft.PointOfService.DeviceErrorEventArgs args =
+                new Microsoft.PointOfService.DeviceErrorEventArgs(
+                WrapperUtility.ConvertErrorCode(lEventParam1),
+                lEventParam2, el, er);
+
+            if (appErroEvent != null)
+                appErroEvent(this, args);
+
+            switch (args.ErrorResponse)
+            {
+                case (ErrorResponse.Clear):
+                    pErrorResponse = 12;
+                    break;
+                case (ErrorResponse.ContinueInput):
+                    pErrorResponse = 13;
+                    break;
+                case (ErrorResponse.Retry):
+                    pErrorResponse = 11;
+                    break;
+                default:
+                    break;
+            }
+        }
+
+        protected delegate void
+                OutputCompleteEventCallback(System.Int32 lEventParam1, System.IntPtr pCallbackParam);
+
+        private void inner_OutputCompleteEvent(int lEventParam1, IntPtr pCallbackParam)
+        {
+            OutputCompleteEventArgs args = new OutputCompleteEventArgs(lEventParam1);
+            if (appOpCEvent != null)
+                appOpCEvent(this, args);
+        }
+
+        protected delegate void
+                StatusUpdateEventCallback(System.Int32 lEventParam1, System.IntPtr pCallbackParam);
+
+        private void inner_StatusUpdateEvent(int lEventParam1, IntPtr pCallbackParam)
+        {
+            StatusUpdateEventArgs args = new StatusUpdateEventArgs(lEventParam1);
+            if (appSUEEvent != null)
+                appSUEEvent(this, args);
+        }
+
+        protected delegate void DirectIOEventCallback(System.Int32 lEventParam1,
+            ref System.Int32 plEventParam2,
+            ref System.IntPtr pstrEventParam1,
+            System.IntPtr pCallbackParam);
+
+        private void inner_DirectIOEvent(int lEventParam1,
+                            ref int plEventParam2,
+            ref IntPtr pstrEventParam1,
+            IntPtr pCallbackParam)
+        {
+            String strEventParam1 =
+                            Marshal.PtrToStringUni(pstrEventParam1);
+
+            DirectIOEventArgs args = new DirectIOEventArgs(lEventParam1,
+                plEventParam2, strEventParam1);
+            if (appDIOEvent != null)
+                appDIOEvent(this, args);
+        }
+
+        public override void UpdateStatistic(String name, Object value)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int iRCEX = 0;
+                StringBuilder strbuf;
+                String xmlStr;
+
+                iRCEX = 0;
+                strbuf = new StringBuilder();
+                strbuf.Append(name);
+                strbuf.Append("=");
+                strbuf.Append(value.ToString());
+                xmlStr = strbuf.ToString();
+
+                int iRet = UpdateStatistics(xmlStr, out iRCEX, DLLHandler);
+
+                if (iRet != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(iRet, iRCEX);
+                }
+            }
+        }
+
+        public override void UpdateStatistics(StatisticCategories statistics, Object value)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int iRCEX = 0;
+                StringBuilder strbuf;
+                String xmlStr;
+
+                iRCEX = 0;
+                strbuf = new StringBuilder();
+                if (statistics == StatisticCategories.All)
+                    strbuf.Append("");
+                else if (statistics == StatisticCategories.Manufacturer)
+                    strbuf.Append("M_");
+                else
+                    strbuf.Append("U_");
+                strbuf.Append("=");
+                strbuf.Append(value.ToString());
+
+                xmlStr = strbuf.ToString();
+
+                int iRet = UpdateStatistics(xmlStr, out iRCEX, DLLHandler);
+
+                if (iRet != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(iRet, iRCEX);
+                }
+            }
+        }
+
+        public override void UpdateStatistics(Statistic[] statistics)
+        {
+            lock (this)
+            {
+                CheckOpen();
+
+                int iRCEX = 0;
+                StringBuilder strbuf;
+                String xmlStr;
+                int i;
+
+                iRCEX = 0;
+                strbuf = new StringBuilder();
+                for (i = 0; i < statistics.Length; i++)
+                {
+                    if (i != 0)
+                        strbuf.Append(",");
+                    strbuf.Append(statistics[i].Name);
+                    strbuf.Append("=");
+                    strbuf.Append(statistics[i].Value);
+                }
+
+                xmlStr = strbuf.ToString();
+
+                int iRet = UpdateStatistics(xmlStr, out iRCEX, DLLHandler);
+
+                if (iRet != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(iRet, iRCEX);
+                }
+            }
+        }
+
+        public override CompareFirmwareResult CompareFirmwareVersion(String firmwareFileName)
+        {
+            lock (this)
+            {
+                CheckOpenClaimEnabled();
+
+                int iRCEX = 0;
+                int iResult = 5;
+                int iRet;
+                CompareFirmwareResult result;
+
+                iRet = CompareFirmwareVersion(firmwareFileName, out iResult, out iRCEX, DLLHandler);
+
+                if (iRet != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(iRet, iRCEX);
+                }
+
+                result = CompareFirmwareResult.Unknown;
+
+                switch (iResult)
+                {
+                    case 4: result = CompareFirmwareResult.Different; break;
+                    case 3: result = CompareFirmwareResult.Newer; break;
+                    case 1: result = CompareFirmwareResult.Older; break;
+                    case 2: result = CompareFirmwareResult.Same; break;
+                    case 5: result = CompareFirmwareResult.Unknown; break;
+                    default:
+                        result = CompareFirmwareResult.Unknown;
+                        break;
+                }
+
+                return result;
+            }
+        }
+
+        public override void UpdateFirmware(String firmwareFileName)
+        {
+            lock (this)
+            {
+                CheckOpenClaimEnabled();
+
+                int iRCEX = 0;
+                int iRet;
+
+                iRet = UpdateFirmware(firmwareFileName, out iRCEX, DLLHandler);
+
+                if (iRet != (int)ErrorCode.Success)
+                {
+                    throw CreatePosControlException(iRet, iRCEX);
+                }
+            }
+        }
+
+        private String GetPropertyStringImpl(int id, String strValue, IntPtr dllhandler)
+        {
+            // Allocate Disposable Buffer prop.
+            String strRetVal = "";
+            IntPtr pBufferPtr = new IntPtr();
+            GetPropertyString(id, ref pBufferPtr, dllhandler);
+            String strResult = Marshal.PtrToStringUni(pBufferPtr);
+            strRetVal = strResult;
+            DeleteBSTRBuffer(ref pBufferPtr, dllhandler);
+
+            return strRetVal;
+        }
+
+
+
+
+
+        public void CheckOpen()
+        {
+
+            if (bOpened == false)
+                throw new
+                    PosControlException("not opened", ErrorCode.Closed);
+        }
+
+        public void CheckOpenClaim()
+        {
+            this.CheckOpen();
+            if (bClaimed == false)
+                throw new
+                    PosControlException("not claimed", ErrorCode.NotClaimed);
+        }
+
+        public void CheckOpenEnabled()
+        {
+            this.CheckOpen();
+            if (bEnabled == false)
+                throw new
+                    PosControlException("not enabled", ErrorCode.Disabled);
+        }
+
+        public void CheckOpenClaimEnabled()
+        {
+            this.CheckOpenClaim();
+            if (bEnabled == false)
+                throw new
+                    PosControlException("not enabled", ErrorCode.Disabled);
+        }
+
+        public PosControlException CreatePosControlException(int errorcode, int extendcode)
+        {
+            //error message
+            String str = "";
+
+            //get message from device
+            int iMsgLen = GetErrorMessageLen(this.DLLHandler);
+            StringBuilder error = new StringBuilder(iMsgLen);
+            error.Length = iMsgLen;
+            GetErrorMessage(error, this.DLLHandler);
+
+            //set erroer message
+            if (error != null)
+            {
+                str = error.ToString();
+            }
+            else
+            {
+                str = errorcode.ToString() + ":" + extendcode.ToString();
+            }
+
+            throw new PosControlException(str, WrapperUtility.ConvertErrorCode(errorcode), extendcode);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,2040 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+using Microsoft.PointOfService;
+
+namespace jp.co.mivolix.FiscalDriver.LineDisplay
+{
+    [ServiceObject(DeviceType.LineDisplay, "MIVOLIX LineDisplay", "MIVOLIX FiscalDriver For LineDisplay", 112, 30)]
+    public class CommonLineDisplayService : LineDisplay
+    {
+        const string DeviceCategory = "LineDisplay";
+        IntPtr DLLHandler;
+        bool bOpened;
+        bool bClaimed;
+        bool bEnabled;
+
+        /*** private members ***/
+        private event StatusUpdateEventHandler appSUEEvent;
+        private event DirectIOEventHandler     appDIOEvent;
+        private StatusUpdateEventCallback StatusUpdateFuncPointer;
+        private DirectIOEventCallback DirectioFuncPointer;
+
+        /*** Delegate of the Event ***/
+        protected delegate void StatusUpdateEventCallback(int lEventParam1, IntPtr pCallbackParam);
+        protected delegate void DirectIOEventCallback(int lEventParam1, ref int plEventParam2, ref IntPtr pstrEventParam1, IntPtr pCallbackParam);
+
+        /*** Declaration of External method ***/
+        [DllImport("kernel32", SetLastError = true, CharSet = CharSet.Unicode)]
+        private static extern IntPtr LoadLibrary(string librayName);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern IntPtr OpenServiceDLL([MarshalAs(UnmanagedType.LPWStr)]  string DeviceClass,
+                                                      [MarshalAs(UnmanagedType.LPWStr)]  string DeviceName,
+                                                      [MarshalAs(UnmanagedType.LPWStr)]  string installpath,
+                                                      out int lRCEX);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int CheckHealth(int Level, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int Claim(int Timeout, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int Close(out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int COFreezeEvents(int Freeze, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int CompareFirmwareVersion([MarshalAs(UnmanagedType.LPWStr)]  string FirmwareFileName, out int lResult, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int DirectIO(int Command, ref int pData, int ObjectType, out IntPtr pString, int ObjectLength, out int lRCEX, IntPtr dllhandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern void GetPropertyNumber(int PropIndex, out int lValue, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern void GetPropertyString(int PropIndex, ref IntPtr pBuffer, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int Release(out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int ResetStatistics([MarshalAs(UnmanagedType.BStr)]  string StatisticsBuffer, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int RetrieveStatistics(string StatisticsData, ref IntPtr pBuffer, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int SetPropertyNumber(int PropIndex, int Number, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int SetPropertyString(int PropIndex, [MarshalAs(UnmanagedType.BStr)]  string String, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int UpdateFirmware([MarshalAs(UnmanagedType.LPWStr)]  string FirmwareFileName, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int UpdateStatistics([MarshalAs(UnmanagedType.BStr)]  string StatisticsBuffer, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int DisplayText([MarshalAs(UnmanagedType.BStr)]  string strData, int lAttribute, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int DisplayTextAt(int lRow, int lColumn, [MarshalAs(UnmanagedType.BStr)]  string strData, int lAttribute, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int ClearText(out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int ScrollText(int lDirection, int lUnits, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int SetDescriptor(int lDescriptor, int lAttributev, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int ClearDescriptors(out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int CreateDisplayWindow(int lRow, int lColumn, int lHeight, int lWidth, int lWindowHeight, int lWindowWidth, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int DestroyDisplayWindow(out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int RefreshDisplayWindow(int lWindow, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int ReadCharacterAtCursor(out int pChar, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int DefineGlyph(int lGlyphCode, string Glyph, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int DisplayBitmap([MarshalAs(UnmanagedType.BStr)] string FileName, int lWidth, int lAlignmentX, int lAlignmentY, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern int SetBitmap(int lBitmapNumber, [MarshalAs(UnmanagedType.BStr)] string FileName, int lWidth, int lAlignmentX, int lAlignmentY, out int lRCEX, IntPtr dllHandle);
+
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern void DeleteBSTRBuffer(ref IntPtr pBuffer, IntPtr dllHandle);
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern void InitFrameModule(int lDriverType, IntPtr dllHandle);
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern void RegisterDirectIOEventCallback(DirectIOEventCallback pCallbackMethod, IntPtr objCallbackClass);
+        [DllImport("LineDisplayNativeAccess.dll")]
+        protected static extern void RegisterStatusUpdateEventCallback(StatusUpdateEventCallback pCallbackMethod, IntPtr objCallbackClass);
+
+        /*** External Method for dLL Direct ***/
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int GetErrorMessage(System.Text.StringBuilder message, IntPtr dllhandle);
+        [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
+        protected static extern int GetErrorMessageLen(IntPtr dllhandle);
+
+        /*** Property Override ***/
+        public override int BlinkRate
+        {
+            get
+            {
+                CheckOpen();
+                CheckCapability(CapBlinkRate);
+                int lValue = 0;
+                GetPropertyNumber(5018, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5018, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override bool CapBitmap
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5513, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+
+        public override bool CapCompareFirmwareVersion
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(504, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+
+        public override bool CapUpdateFirmware
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(505, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+
+        public override DisplayBlink CapBlink
+        {
+            get
+            {
+                CheckOpen();
+                int v = 0;
+                DisplayBlink d = DisplayBlink.None;
+                GetPropertyNumber(5501, out v, DLLHandler);
+                switch (v)
+                {
+                    case 1: d = DisplayBlink.All; break;
+                    case 2: d = DisplayBlink.Each; break;
+                    case 0: d = DisplayBlink.None; break;
+                    default: d = DisplayBlink.None; break;
+                }
+                return d;
+            }
+        }
+
+        public override bool CapBlinkRate
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5508, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override bool CapBrightness
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5502, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override CharacterSetCapability CapCharacterSet
+        {
+            get
+            {
+                CheckOpen();
+                int v = 0;
+                CharacterSetCapability d = new CharacterSetCapability();
+                GetPropertyNumber(5503, out v, DLLHandler);
+                switch (v)
+                {
+                    case 1: d = CharacterSetCapability.Alpha; break;
+                    case 998: d = CharacterSetCapability.Ascii; break;
+                    case 10: d = CharacterSetCapability.Kana; break;
+                    case 11: d = CharacterSetCapability.Kanji; break;
+                    case 0: d = CharacterSetCapability.Numeric; break;
+                    case 997: d = CharacterSetCapability.Unicode; break;
+                    default: d = CharacterSetCapability.Numeric; break;
+                }
+                return d;
+            }
+        }
+        public override DisplayCursors CapCursorType
+        {
+            get
+            {
+                CheckOpen();
+                int v = 0;
+                DisplayCursors d = DisplayCursors.None;
+                GetPropertyNumber(5509, out v, DLLHandler);
+                switch (v)
+                {
+                    case 64:    d = DisplayCursors.Blink;       break;
+                    case 2:     d = DisplayCursors.Block;       break;
+                    case 1:     d = DisplayCursors.Fixed;       break;
+                    case 4:     d = DisplayCursors.HalfBlock;   break;
+                    case 32:    d = DisplayCursors.Other;       break;
+                    case 16:    d = DisplayCursors.Reverse;     break;
+                    case 8:     d = DisplayCursors.Underline;   break;
+                    case 0:     d = DisplayCursors.None;        break;
+                    default:    d = DisplayCursors.None;        break;
+                }
+                return d;
+            }
+        }
+        public override bool CapCustomGlyph
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5510, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override bool CapDescriptors
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5504, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override bool CapHMarquee
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5505, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override bool CapICharWait
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5506, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override bool CapMapCharacterSet
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5514, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override DisplayReadBack CapReadBack
+        {
+            get
+            {
+                CheckOpen();
+                int v = 0;
+                DisplayReadBack d = DisplayReadBack.None;
+                GetPropertyNumber(5511, out v, DLLHandler);
+                switch (v)
+                {
+                    case 1:     d = DisplayReadBack.Character;  break;
+                    case 0:     d = DisplayReadBack.None;       break;
+                    default:    d = DisplayReadBack.None;       break;
+                }
+                return d;
+            }
+        }
+        public override DisplayReverse CapReverse
+        {
+            get
+            {
+                CheckOpen();
+                int v = 0;
+                DisplayReverse d = DisplayReverse.None;
+                GetPropertyNumber(5512, out v, DLLHandler);
+                switch (v)
+                {
+                    case 1:     d = DisplayReverse.All;     break;
+                    case 2:     d = DisplayReverse.Each;    break;
+                    case 0:     d = DisplayReverse.None;    break;
+                    default:    d = DisplayReverse.None;    break;
+                }
+                return d;
+            }
+        }
+
+        public override bool CapScreenMode
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5515, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override bool CapVMarquee
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5507, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override int CharacterSet
+        {
+            get
+            {
+                CheckOpenClaimEnabled();
+                int lValue = 0;
+                GetPropertyNumber(5001, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5001, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override int[] CharacterSetList
+        {
+            get
+            {
+                CheckOpen();
+                string lValue = GetPropertyStringImpl(1005001, "", DLLHandler);
+                if (lValue != null)
+                {
+                    string[] values = lValue.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    int[] array = new int[values.Length];
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        try
+                        {
+                            array[i] = int.Parse(values[i]);
+                        }
+                        catch
+                        {
+                            array[i] = 0;
+                        }
+                    }
+                    return array;
+                }
+                return new int[0];
+            }
+        }
+        public override void ClearDescriptors()
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = ClearDescriptors(out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override void ClearText()
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = ClearText(out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override int Columns
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5002, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+        public override void CreateWindow(int viewportRow, int viewportColumn, int viewportHeight, int viewportWidth, int windowHeight, int windowWidth)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = CreateDisplayWindow(viewportRow, viewportColumn, viewportHeight, viewportWidth, windowHeight, windowWidth, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+
+        public override int CurrentWindow
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5003, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5003, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override int CursorColumn
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5004, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5004, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override int CursorRow
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5005, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5005, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override DisplayCursors CursorType
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5019, out lValue, DLLHandler);
+                DisplayCursors lCursor = DisplayCursors.None;
+                switch (lValue)
+                {
+                    case 268435456: lCursor = DisplayCursors.Blink; break;
+                    case 2: lCursor = DisplayCursors.Block; break;
+                    case 1: lCursor = DisplayCursors.Fixed; break;
+                    case 3: lCursor = DisplayCursors.HalfBlock; break;
+                    case 6: lCursor = DisplayCursors.Other; break;
+                    case 5: lCursor = DisplayCursors.Reverse; break;
+                    case 4: lCursor = DisplayCursors.Underline; break;
+                    case 0: lCursor = DisplayCursors.None; break;
+                    default: lCursor = DisplayCursors.None; break;
+                }
+                return lCursor;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int CursorType = 0;
+                    switch (value)
+                    {
+                        case DisplayCursors.Fixed: CursorType = 1; break;
+                        case DisplayCursors.Block: CursorType = 2; break;
+                        case DisplayCursors.HalfBlock: CursorType = 3; break;
+                        case DisplayCursors.Underline: CursorType = 4; break;
+                        case DisplayCursors.Reverse: CursorType = 5; break;
+                        case DisplayCursors.Other: CursorType = 6; break;
+                        case DisplayCursors.Blink: CursorType = 268435456; break;
+                        case DisplayCursors.None: CursorType = 0; break;
+                        default: CursorType = 0; break;
+                    }
+                    int lRC = SetPropertyNumber(5019, CursorType, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+        public override bool CursorUpdate
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5006, out lValue, DLLHandler);
+                return (lValue != 0);
+            }
+            set
+            {
+                lock (this)
+                {
+                    int iValue = 0;
+                    int lRCEX = 0;
+                    if (value == true)
+                    {
+                        iValue = 1;
+                    }
+                    int lRC = SetPropertyNumber(5006, iValue, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+        public override RangeOfCharacters[] CustomGlyphList
+        {
+            get
+            {
+                CheckOpen();
+                string lValue = GetPropertyStringImpl(1005002, "", DLLHandler);
+                if (lValue != null)
+                {
+                    string[] Multirange = lValue.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    RangeOfCharacters[] array = new RangeOfCharacters[Multirange.Length];
+                    for (int i = 0; i < Multirange.Length; i++)
+                    {
+                        string[] Range = Multirange[i].Split("-".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                        if (Range.Length == 1)
+                        {
+                            try
+                            {
+                                int idx = int.Parse(Range[0], System.Globalization.NumberStyles.AllowHexSpecifier);
+                                RangeOfCharacters ch = new RangeOfCharacters((char.ConvertFromUtf32(idx)).ToCharArray()[0]);
+                                array[i] = ch;
+                            }
+                            catch (Exception ex)
+                            {
+                                Console.Out.Write(ex);
+                            }
+                        }
+                        else if (Range.Length == 2)
+                        {
+                            try
+                            {
+                                int idx1 = int.Parse(Range[0], System.Globalization.NumberStyles.AllowHexSpecifier);
+                                int idx2 = int.Parse(Range[1], System.Globalization.NumberStyles.AllowHexSpecifier);
+                                RangeOfCharacters ch2 = new RangeOfCharacters((char.ConvertFromUtf32(idx1)).ToCharArray()[0],
+                                    (char.ConvertFromUtf32(idx2)).ToCharArray()[0]);
+                                array[i] = ch2;
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                    return array;
+                }
+                return new RangeOfCharacters[0];
+            }
+        }
+        public override void DefineGlyph(int glyphCode, byte[] glyph)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                System.Text.Encoding wAsciiEnc = new System.Text.ASCIIEncoding();
+                System.Text.Decoder enc = wAsciiEnc.GetDecoder();
+
+                char[] charData = new char[glyph.Length];
+                enc.GetChars(glyph, 0, glyph.Length, charData, 0);
+                String NewGlyph = new String(charData);
+
+                int lRC = DefineGlyph(glyphCode, NewGlyph, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+
+        public override void DestroyWindow()
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = DestroyDisplayWindow(out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override int DeviceBrightness
+        {
+            get
+            {
+                CheckOpenClaimEnabled();
+                int lValue = 0;
+                GetPropertyNumber(5007, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5007, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override int DeviceColumns
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5008, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+        public override int DeviceDescriptors
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5009, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+        public override int DeviceRows
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5010, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+        public override int DeviceWindows
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5011, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+        public override DirectIOData DirectIO(int command, int data, object obj)
+        {
+            lock (this)
+            {
+                int lRCEX = 0;
+                CheckOpen();
+                int lRC;
+                IntPtr pData;
+
+                if (obj is string)
+                {
+                    String str = (String)obj;
+                    pData = Marshal.StringToHGlobalUni(str);
+
+                    lRC = DirectIO(command, ref data, 2, out pData, str.Length, out lRCEX, DLLHandler);
+                }
+                else if (obj is byte[])
+                {
+                    byte[] bArray = (byte[])obj;
+                    if (bArray.Length != 0)
+                    {
+                        int byteSize = Marshal.SizeOf(bArray[ 0 ]) * bArray.Length;
+                        pData = Marshal.AllocHGlobal(byteSize);
+                        Marshal.Copy(bArray, 0, pData, bArray.Length);
+                    }
+                    else
+                    {
+                        pData = IntPtr.Zero;
+                    }
+                    lRC = DirectIO(command, ref data, 1, out pData, bArray.Length, out lRCEX, DLLHandler);
+                }
+                else
+                {
+                    throw new PosControlException("The 3rd parameter is illegal.", ErrorCode.Failure);
+                }
+                
+            if (lRC != LxConst.JPOS_SUCCESS)
+            {
+                throw CreatePosControlException(lRC, lRCEX);
+            }
+
+            DirectIOData lRet = new DirectIOData(data, obj);
+            return lRet;
+            }
+        }
+        public override void DisplayBitmap(String fileName, int alignmentX, int alignmentY)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                this.DisplayBitmap(fileName, LxConst.JPOS_BM_ASIS, alignmentX, alignmentY);
+            }
+        }
+        public override void DisplayBitmap(String fileName, int width, int alignmentX, int alignmentY)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = DisplayBitmap(fileName, width, alignmentX, alignmentY, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override void DisplayText(string data)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = DisplayText(data, 0, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override void DisplayText(string data, DisplayTextMode attribute)
+        {
+            lock (this)
+            {
+                int lAttribute = 0;
+                int lRCEX = 0;
+                switch (attribute)
+                {
+                    case DisplayTextMode.Blink: lAttribute = 1; break;
+                    case DisplayTextMode.Blink | DisplayTextMode.Reverse: lAttribute = 3; break;
+                    case DisplayTextMode.Normal: lAttribute = 0; break;
+                    case DisplayTextMode.Reverse: lAttribute = 1; break;
+                }
+                int lRC = DisplayText(data, lAttribute, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override void DisplayTextAt(int row, int column, string data)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = DisplayTextAt(row, column, data, 0, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+
+        public override void DisplayTextAt(int row, int column, String data, DisplayTextMode attribute)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lAttribute = 0;
+                int lRCEX = 0;
+                switch (attribute)
+                {
+                    case DisplayTextMode.Blink: lAttribute = 1; break;
+                    case DisplayTextMode.Blink | DisplayTextMode.Reverse: lAttribute = 3; break;
+                    case DisplayTextMode.Normal: lAttribute = 0; break;
+                    case DisplayTextMode.Reverse: lAttribute = 1; break;
+                }
+                int lRC = DisplayTextAt(row, column, data, lAttribute, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override int GlyphHeight
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5020, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+
+        public override int GlyphWidth
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5021, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+        public override int InterCharacterWait
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5012, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5012, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+        public override bool MapCharacterSet
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5022, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int iValue = 0;
+                    int lRCEX = 0;
+                    if (value == true)
+                    {
+                        iValue = 1;
+                    }
+                    int lRC = SetPropertyNumber(5022, iValue, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override DisplayMarqueeFormat MarqueeFormat
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5017, out lValue, DLLHandler);
+                DisplayMarqueeFormat lFormat = DisplayMarqueeFormat.Place;
+                switch (lValue)
+                {
+                    case 1: lFormat = DisplayMarqueeFormat.Place; break;
+                    case 0: lFormat = DisplayMarqueeFormat.Walk; break;
+                    default: lFormat = DisplayMarqueeFormat.Walk; break;
+                }
+                return lFormat;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lMarqueeFormat = 1;
+                    int lRCEX = 0;
+                    switch (value)
+                    {
+                        case DisplayMarqueeFormat.Place: lMarqueeFormat = 1; break;
+                        case DisplayMarqueeFormat.Walk: lMarqueeFormat = 0; break;
+                        default: lMarqueeFormat = 1; break;
+                    }
+                    int lRC = SetPropertyNumber(5017, lMarqueeFormat, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+        public override int MarqueeRepeatWait
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5013, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5013, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+        public override DisplayMarqueeType MarqueeType
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5014, out lValue, DLLHandler);
+                DisplayMarqueeType lType = DisplayMarqueeType.None;
+                switch (lValue)
+                {
+                    case 2: lType = DisplayMarqueeType.Down; break;
+                    case 5: lType = DisplayMarqueeType.Init; break;
+                    case 3: lType = DisplayMarqueeType.Left; break;
+                    case 4: lType = DisplayMarqueeType.Right; break;
+                    case 1: lType = DisplayMarqueeType.Up; break;
+                    case 0: lType = DisplayMarqueeType.None; break;
+                    default: lType = DisplayMarqueeType.None; break;
+                }
+
+                return lType;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lMarqueeType = 0;
+                    int lRCEX = 0;
+                    switch (value)
+                    {
+                        case DisplayMarqueeType.Down: lMarqueeType = 2; break;
+                        case DisplayMarqueeType.Init: lMarqueeType = 5; break;
+                        case DisplayMarqueeType.Left: lMarqueeType = 3; break;
+                        case DisplayMarqueeType.None: lMarqueeType = 0; break;
+                        case DisplayMarqueeType.Right: lMarqueeType = 4; break;
+                        case DisplayMarqueeType.Up: lMarqueeType = 1; break;
+                        default: lMarqueeType = 0; break;
+                    }
+                    int lRC = SetPropertyNumber(5014, lMarqueeType, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+        public override int MarqueeUnitWait
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5015, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5015, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+        public override int MaximumX
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5023, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+        public override int MaximumY
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5024, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+        public override int ReadCharacterAtCursor()
+        {
+            lock (this)
+            {
+                int value = 0;
+                int lRCEX = 0;
+                CheckOpen();
+                int lRC = ReadCharacterAtCursor(out value, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                        throw CreatePosControlException(lRC, lRCEX);
+                }
+                return value;
+            }
+        }
+        public override void RefreshWindow(int window)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = RefreshDisplayWindow(window, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }          
+        }
+        public override int Rows
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(5016, out lValue, DLLHandler);
+                return lValue;
+            }
+        }
+        public override int ScreenMode
+        {
+            get
+            {
+                CheckOpenClaim();
+                int lValue = 0;
+                GetPropertyNumber(5025, out lValue, DLLHandler);
+                return lValue;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int lRCEX = 0;
+                    int lRC = SetPropertyNumber(5025, value, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override DisplayScreenMode[] ScreenModeList
+        {
+            get
+            {
+                CheckOpen();
+                string value = (string)GetPropertyStringImpl(1005003, "", DLLHandler);
+                string[] values = value.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                if (value != "")
+                {
+                    DisplayScreenMode[] array = new DisplayScreenMode[values.Length];
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        string[] data = values[i].Split("x".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                        if (data.Length == 2)
+                            array[i] = new DisplayScreenMode(int.Parse(data[0]), int.Parse(data[1]));
+                    }
+                    return array;
+                }
+                return new DisplayScreenMode[0];
+            }
+        }
+        public override void ScrollText(DisplayScrollText direction, int units)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lDir = 0;
+                int lRCEX = 0;
+                switch (direction)
+                {
+                    case DisplayScrollText.Down: lDir = 2; break;
+                    case DisplayScrollText.Left: lDir = 3; break;
+                    case DisplayScrollText.Right: lDir = 4; break;
+                    case DisplayScrollText.Up: lDir = 1; break;
+                    default: lDir = 3; break;
+                }
+                int lRC = ScrollText(lDir, units, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override void SetBitmap(int bitmapNumber, string fileName, int alignmentX, int alignmentY)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = SetBitmap(bitmapNumber, fileName, LxConst.JPOS_BM_ASIS, alignmentX, alignmentY, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override void SetBitmap(int bitmapNumber, string fileName, int width, int alignmentX, int alignmentY)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = SetBitmap(bitmapNumber, fileName, width, alignmentX, alignmentY, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        public override void SetDescriptor(int descriptor, DisplaySetDescriptor attribute)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lAttribute = 0;
+                switch (attribute)
+                {
+                    case DisplaySetDescriptor.Blink: lAttribute = 2; break;
+                    case DisplaySetDescriptor.On: lAttribute = 1; break;
+                    case DisplaySetDescriptor.Off: lAttribute = 0; break;
+                }
+                int lRC = SetDescriptor(descriptor, lAttribute, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+
+
+        /*** Other-Method Override ***/
+        public override PowerReporting CapPowerReporting
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(501, out lValue, DLLHandler);
+                switch (lValue)
+                {
+                    case LxConst.JPOS_PR_ADVANCED:
+                        return PowerReporting.Advanced;
+                    case LxConst.JPOS_PR_STANDARD:
+                        return PowerReporting.Standard;
+                    case LxConst.JPOS_PR_NONE:
+                        return PowerReporting.None;
+                    default:
+                        return PowerReporting.None;
+                }
+            }
+        }
+
+        public override bool CapStatisticsReporting
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(502, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+        public override bool CapUpdateStatistics
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(503, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+
+        public override string CheckHealth(HealthCheckLevel level)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lLevel = LxConst.JPOS_CH_INTERNAL;
+                int lRCEX = 0;
+                switch (level)
+                {
+                    case HealthCheckLevel.Internal: lLevel = LxConst.JPOS_CH_INTERNAL; break;
+                    case HealthCheckLevel.External: lLevel = LxConst.JPOS_CH_EXTERNAL; break;
+                    case HealthCheckLevel.Interactive: lLevel = LxConst.JPOS_CH_INTERACTIVE; break;
+                    default: lLevel = LxConst.JPOS_CH_INTERNAL; break;
+                }
+                int lRC = CheckHealth(lLevel, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+                return CheckHealthText;
+            }
+        }
+
+        public override string CheckHealthText
+        {
+            get
+            {
+                CheckOpen();
+                string lValue = GetPropertyStringImpl(1000001, "", DLLHandler);
+                if (lValue != null)
+                {
+                    return lValue;
+                }
+                return "";
+            }
+        }
+
+        public override void Claim(int timeout)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = Claim(timeout, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+                bClaimed = true;
+            }
+        }
+
+        public override bool Claimed
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(1, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+        }
+
+        public override void Close()
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = Close(out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+                bEnabled = false;
+                bClaimed = false;
+                bOpened = false;
+            }
+        }
+        public override string DeviceDescription
+        {
+            get
+            {
+                string lValue = GetPropertyStringImpl(1000002, "", DLLHandler);
+                if (lValue != null)
+                {
+                    return lValue;
+                }
+                return "";
+            }
+        }
+
+        public override bool DeviceEnabled
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(3, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int iValue = 0;
+                    int lRCEX = 0;
+                    if (value == true)
+                    {
+                        iValue = 1;
+                    }
+                    int lRC = SetPropertyNumber(3, iValue, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                    if (value == true)
+                        bEnabled = true;
+                    else
+                        bEnabled = false;
+                }
+            }
+        }
+
+        public override string DeviceName
+        {
+            get
+            {
+                string lValue = GetPropertyStringImpl(1000003, "", DLLHandler);
+                if (lValue != null)
+                {
+                    return lValue;
+                }
+                return "";
+            }
+        }
+
+        public override bool FreezeEvents
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(4, out lValue, DLLHandler);
+                return (lValue == 0) ? false : true;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int iValue = 0;
+                    int lRCEX = 0;
+                    if (value == true)
+                    {
+                        iValue = 1;
+                    }
+                    int lRC = SetPropertyNumber(4, iValue, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override void Open()
+        {
+            lock (this)
+            {
+                if (bOpened)
+                {
+                    throw new PosControlException("already opened", ErrorCode.Illegal);
+                }
+
+                try
+                {
+                    string deviceName = GetConfigurationProperty("LogicalName");
+                    string installpath = GetConfigurationProperty("InstallFolderPath");
+                    int lRCEX = 0;
+                    DLLHandler = OpenServiceDLL(DeviceCategory, deviceName, installpath, out lRCEX);
+                    if (DLLHandler == IntPtr.Zero)
+                    {
+                        throw new PosControlException("Could not get handle", ErrorCode.Failure);
+                    }
+                    this.StatusUpdateFuncPointer = new StatusUpdateEventCallback(this.inner_StatusUpdateEvent);
+                    this.DirectioFuncPointer = new DirectIOEventCallback(this.inner_DirectIOEvent);
+                    RegisterStatusUpdateEventCallback(this.StatusUpdateFuncPointer, DLLHandler);
+                    RegisterDirectIOEventCallback(this.DirectioFuncPointer, DLLHandler);
+                    bOpened = true;
+                }
+                catch (Exception ex)
+                {
+                    throw new PosControlException(ex.Message, ErrorCode.NoService);
+                }
+            }
+        }
+
+        public override PowerNotification PowerNotify
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(13, out lValue, DLLHandler);
+                if (lValue == 1)
+                {
+                    return PowerNotification.Enabled;
+                }
+                return PowerNotification.Disabled;
+            }
+            set
+            {
+                lock (this)
+                {
+                    int iValue = 0;
+                    int lRCEX = 0;
+                    if (value == PowerNotification.Enabled)
+                    {
+                        iValue = 1;
+                    }
+                    int lRC = SetPropertyNumber(13, iValue, out lRCEX, DLLHandler);
+                    if (lRC != LxConst.JPOS_SUCCESS)
+                    {
+                        throw CreatePosControlException(lRC, lRCEX);
+                    }
+                }
+            }
+        }
+
+        public override PowerState PowerState
+        {
+            get
+            {
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(14, out lValue, DLLHandler);
+                switch (lValue)
+                {
+                    case LxConst.JPOS_PS_OFF:
+                        return PowerState.Off;
+                    case 2004:
+                        return PowerState.OffOffline;
+                    case LxConst.JPOS_PS_ONLINE:
+                        return PowerState.Online;
+                    default:
+                        return PowerState.Unknown;
+                }
+            }
+        }
+
+        public override void Release()
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = Release(out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+                bClaimed = false;
+            }
+        }
+
+        public override void ResetStatistic(string statistic)
+        {
+            lock (this)
+            {
+                int lRCEX = 0;
+                int lRC = ResetStatistics(statistic, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+         }
+
+        public override void ResetStatistics(string[] statistics)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                StringBuilder lStatistics = new System.Text.StringBuilder();
+                for (int i = 0; i < statistics.Length; i++)
+                {
+                    if (i != 0)
+                    {
+                       lStatistics.Append(",");
+                    }
+                    lStatistics.Append(statistics[i]);
+                }
+                int lRCEX = 0;
+                int lRC = ResetStatistics(lStatistics.ToString(), out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }          
+            }
+        }
+
+        public override void ResetStatistics(StatisticCategories statistics)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                string lStatistics = "";
+                if (statistics == StatisticCategories.All)
+                {
+                    lStatistics = "";
+                }
+                else
+                {
+                    if (statistics == StatisticCategories.Manufacturer)
+                    {
+                        lStatistics = "M_";
+                    }
+                    else
+                    {
+                        lStatistics = "U_";
+                    }
+                }
+                int lRCEX = 0;
+                int lRC = ResetStatistics(lStatistics, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+
+        public override void ResetStatistics()
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                int lRC = ResetStatistics("", out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+        
+        public override string RetrieveStatistic(string statistic)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                string stat = statistic;
+                string data = "";
+                IntPtr pBuf = IntPtr.Zero;
+                int lRC = RetrieveStatistics(stat, ref pBuf, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+                string str = Marshal.PtrToStringUni(pBuf);
+                data = str;
+                DeleteBSTRBuffer(ref pBuf, DLLHandler);
+                return data;
+            }
+        }
+
+        public override string RetrieveStatistics(string[] statistics)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                StringBuilder lStatistics = new System.Text.StringBuilder();
+                for (int i = 0; i < statistics.Length; i++)
+                {
+                    if (i != 0)
+                    {
+                        lStatistics.Append(",");
+                    }
+                    lStatistics.Append(statistics[i]);
+                }
+                int lRCEX = 0;
+                string stat = lStatistics.ToString();
+                string data = "";
+                IntPtr pBuf = IntPtr.Zero;
+                int lRC = RetrieveStatistics(stat, ref pBuf, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+                string str = Marshal.PtrToStringUni(pBuf);
+                data = str;
+                DeleteBSTRBuffer(ref pBuf, DLLHandler);
+                return data;
+            }
+        }
+        public override string RetrieveStatistics(StatisticCategories statistics)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                string lStatistics = "";
+                if (statistics == StatisticCategories.All)
+                {
+                    lStatistics = "";
+                }
+                else
+                {
+                    if (statistics == StatisticCategories.Manufacturer)
+                    {
+                        lStatistics = "M_";
+                    }
+                    else
+                    {
+                        lStatistics = "U_";
+                    }
+                }
+                int lRCEX = 0;
+                string data = "";
+                IntPtr pBuf = IntPtr.Zero;
+                int lRC = RetrieveStatistics(lStatistics, ref pBuf, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+                string str = Marshal.PtrToStringUni(pBuf);
+                data = str;
+                DeleteBSTRBuffer(ref pBuf, DLLHandler);
+                return data;
+            }
+        }
+
+        public override string RetrieveStatistics()
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX = 0;
+                string data = "";
+                IntPtr pBuf = IntPtr.Zero;
+                int lRC = RetrieveStatistics("", ref pBuf, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+                data = Marshal.PtrToStringUni(pBuf);
+                DeleteBSTRBuffer(ref pBuf, DLLHandler);
+                return data;
+            }
+        }
+
+        public override string ServiceObjectDescription
+        {
+            get
+            {
+                string lValue = GetPropertyStringImpl(1000004, "", DLLHandler);
+                if (lValue != null)
+                {
+                    return lValue;
+                }
+                return "";
+            }
+        }
+
+        public override ControlState State
+        {
+            get
+            {
+                if (!bOpened)
+                {
+                    return ControlState.Closed;
+                }
+                CheckOpen();
+                int lValue = 0;
+                GetPropertyNumber(9, out lValue, DLLHandler);
+                switch (lValue)
+                {
+                    case LxConst.JPOS_S_BUSY:
+                        return ControlState.Busy;
+                    case LxConst.JPOS_S_CLOSED:
+                        return ControlState.Closed;
+                    case LxConst.JPOS_S_ERROR:
+                        return ControlState.Error;
+                    case LxConst.JPOS_S_IDLE:
+                        return ControlState.Idle;
+                    default:
+                        return ControlState.Idle;
+                }
+            }
+        }
+
+        public override event DirectIOEventHandler DirectIOEvent
+        {
+            add
+            {
+                appDIOEvent = (DirectIOEventHandler)Delegate.Combine(appDIOEvent, value);
+            }
+            remove
+            {
+                appDIOEvent = (DirectIOEventHandler)Delegate.Remove(appDIOEvent, value);
+            }
+        }
+        public override event StatusUpdateEventHandler StatusUpdateEvent
+        {
+            add
+            {
+                appSUEEvent = (StatusUpdateEventHandler)Delegate.Combine(appSUEEvent, value);
+            }
+            remove
+            {
+                appSUEEvent = (StatusUpdateEventHandler)Delegate.Remove(appSUEEvent, value);
+            }
+        }
+        private void inner_StatusUpdateEvent(int lEventParam1, IntPtr pCallbackParam)
+        {
+            StatusUpdateEventArgs e = new StatusUpdateEventArgs(lEventParam1);
+            this.appSUEEvent(this, e);
+        }
+
+        private void inner_DirectIOEvent(int lEventParam1, ref int plEventParam2, ref IntPtr pstrEventParam1, IntPtr pCallbackParam)
+        {
+            String str = Marshal.PtrToStringUni(pstrEventParam1);
+            DirectIOEventArgs e = new DirectIOEventArgs(lEventParam1, plEventParam2, str);
+            this.appDIOEvent(this, e);
+        }
+
+        public override void UpdateStatistic(string name, object value)
+        {
+            lock (this)
+            {
+                int lRCEX = 0;
+                CheckOpen();
+                StringBuilder buff = new System.Text.StringBuilder();
+                buff.Append(name);
+                buff.Append("=");
+                buff.Append(value.ToString());
+                string str = buff.ToString();  
+                int lRC = UpdateStatistics(str, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+
+        public override void UpdateStatistics(Microsoft.PointOfService.StatisticCategories statistics, object value)
+        {
+            lock (this)
+            {
+                int lRCEX = 0;
+                CheckOpen();
+                StringBuilder buff = new System.Text.StringBuilder();
+                if (statistics == StatisticCategories.All)
+                {
+                    buff.Append("");
+                }
+                else
+                {
+                    if (statistics == StatisticCategories.Manufacturer)
+                    {
+                        buff.Append("M_");
+                    }
+                    else
+                    {
+                        buff.Append("U_");
+                    }
+                }
+                buff.Append("=");
+                buff.Append(value.ToString());
+                string str = buff.ToString();  
+                int lRC = UpdateStatistics(str, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+
+        public override void UpdateStatistics(Statistic[] statistics)
+        {
+            lock (this)
+            {
+                int lRCEX = 0;
+                CheckOpen();
+                StringBuilder buff = new System.Text.StringBuilder();
+                for (int i = 0; i < statistics.Length; i++)
+                {
+                    if (i != 0)
+                    {
+                        buff.Append(",");
+                    }
+                    buff.Append(statistics[i].Name);
+                    buff.Append("=");
+                    buff.Append(statistics[i].Value);
+                }
+                string str = buff.ToString();  
+                int lRC = UpdateStatistics(str, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+
+        public override CompareFirmwareResult CompareFirmwareVersion(String firmwareFileName)
+        {
+            lock (this)
+            {
+                int lRCEX = 0;
+                int lFirmware = 0;
+                CheckOpenClaimEnabled();
+                int lRC = CompareFirmwareVersion(firmwareFileName, out lFirmware, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+                CompareFirmwareResult lResult = CompareFirmwareResult.Unknown;
+                switch (lFirmware)
+                {
+                    case 4:
+                        lResult = CompareFirmwareResult.Different;
+                        break;
+                    case 3:
+                        lResult = CompareFirmwareResult.Same;
+                        break;
+                    case 1:
+                        lResult = CompareFirmwareResult.Earlier;
+                        break;
+                    case 2:
+                        lResult = CompareFirmwareResult.Later;
+                        break;
+                    case 5:
+                        lResult = CompareFirmwareResult.Unknown;
+                        break;
+                    default:
+                        lResult = CompareFirmwareResult.Unknown;
+                        break;
+                }
+                return lResult;
+            }
+        }
+
+        public override void UpdateFirmware(String firmwareFileName)
+        {
+            lock (this)
+            {
+                int lRCEX = 0;
+                CheckOpenClaimEnabled();
+                int lRC = UpdateFirmware(firmwareFileName, out lRCEX, DLLHandler);
+                if (lRC != LxConst.JPOS_SUCCESS)
+                {
+                    throw CreatePosControlException(lRC, lRCEX);
+                }
+            }
+        }
+
+
+        /*** other method ***/
+        private string GetPropertyStringImpl(int id, string strValue, IntPtr dllhandler)
+        {
+            string retStr = "";
+            IntPtr pBuf = IntPtr.Zero;
+            GetPropertyString(id, ref pBuf, dllhandler);
+            String str = Marshal.PtrToStringUni(pBuf);
+            retStr = str;
+            DeleteBSTRBuffer(ref pBuf, dllhandler);
+            return retStr;
+        }
+
+        public void CheckOpen()
+        {
+            if (bOpened == false)
+            {
+                  throw new PosControlException("not opened", ErrorCode.Closed);
+            }
+        }
+        public void CheckOpenClaim()
+        {
+            CheckOpen();
+           if (bClaimed == false)
+            {
+                throw new PosControlException("not claimed", ErrorCode.NotClaimed);
+            }
+        }
+        public void CheckOpenEnabled()
+        {
+            CheckOpen();
+            if (bEnabled == false)
+            {
+                throw new PosControlException("not enabled", ErrorCode.Disabled);
+            }
+        }
+        public void CheckOpenClaimEnabled()
+        {
+            CheckOpenClaim();
+            if (bEnabled == false)
+            {
+                throw new PosControlException("not enabled", ErrorCode.Disabled);
+            }
+        }
+        public void CheckCapability(bool bCapability)
+        {
+            if (bCapability == false)
+            {
+                throw new PosControlException("There is no function.", ErrorCode.Illegal);
+            }
+        }
+        public PosControlException CreatePosControlException(int errorcode, int extendcode)
+        {
+            string strMess = "";
+            StringBuilder message = new System.Text.StringBuilder(0);
+            int lMessageLen = GetErrorMessageLen(DLLHandler);
+            message = new StringBuilder(lMessageLen);
+            message.Length = lMessageLen;
+            GetErrorMessage(message, DLLHandler);
+            if (message != null)
+            {
+                strMess = message.ToString();
+            }
+            else
+            {
+                strMess = errorcode.ToString() + ":" + extendcode.ToString();
+            }
+            return new PosControlException(strMess, WrapperUtility.ConvertErrorCode(errorcode), extendcode);
+        }
+
+    }
+}
