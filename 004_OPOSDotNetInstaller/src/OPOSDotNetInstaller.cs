@@ -71,7 +71,7 @@ namespace OPOSDotNetInstaller
             base.Install(stateSaver);
             // Must run before any InstallInfo.Get below; it takes the tdir and cdir parameters
             // passed to the installer.
-            InstallInfo.Create(Context.Parameters["tdir"], Context.Parameters["cdir"], InstallMode.Install);
+            InstallInfo.Create(Context.Parameters["tdir"], Context.Parameters["cdir"], InstallMode.OPOSDotNet);
 
             SetupPOSIni spiniFile = new SetupPOSIni();
             SettingInfoXml settingFile = new SettingInfoXml();
@@ -108,7 +108,7 @@ namespace OPOSDotNetInstaller
         {
             base.Uninstall(savedState);
 
-            InstallInfo.Create(Context.Parameters["tdir"], Context.Parameters["cdir"], InstallMode.Install);
+            InstallInfo.Create(Context.Parameters["tdir"], Context.Parameters["cdir"], InstallMode.OPOSDotNet);
 
             // Only files recorded at install time are deleted.
             InstallInfo.Get.LoadCopiedFiles(savedState);

@@ -6,7 +6,7 @@ using Microsoft.PointOfService;
 namespace jp.co.mivolix.FiscalDriver.LineDisplay
 {
     [ServiceObject(DeviceType.LineDisplay, "MIVOLIX LineDisplay", "MIVOLIX FiscalDriver For LineDisplay", 112, 30)]
-    public class CommonLineDisplayService : LineDisplay
+    public class CommonLineDisplayService : Microsoft.PointOfService.LineDisplay
     {
         const string DeviceCategory = "LineDisplay";
         IntPtr DLLHandler;
@@ -150,7 +150,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5018, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -395,7 +395,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5001, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -436,7 +436,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = ClearDescriptors(out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -449,7 +449,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = ClearText(out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -472,7 +472,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = CreateDisplayWindow(viewportRow, viewportColumn, viewportHeight, viewportWidth, windowHeight, windowWidth, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -494,7 +494,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5003, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -517,7 +517,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5004, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -540,7 +540,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5005, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -589,7 +589,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         default: CursorType = 0; break;
                     }
                     int lRC = SetPropertyNumber(5019, CursorType, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -616,7 +616,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         iValue = 1;
                     }
                     int lRC = SetPropertyNumber(5006, iValue, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -683,7 +683,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 String NewGlyph = new String(charData);
 
                 int lRC = DefineGlyph(glyphCode, NewGlyph, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -697,7 +697,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = DestroyDisplayWindow(out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -718,7 +718,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5007, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -802,7 +802,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     throw new PosControlException("The 3rd parameter is illegal.", ErrorCode.Failure);
                 }
                 
-            if (lRC != LxConst.JPOS_SUCCESS)
+            if (lRC != UposConst.UPOS_SUCCESS)
             {
                 throw CreatePosControlException(lRC, lRCEX);
             }
@@ -816,7 +816,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             lock (this)
             {
                 CheckOpen();
-                this.DisplayBitmap(fileName, LxConst.JPOS_BM_ASIS, alignmentX, alignmentY);
+                this.DisplayBitmap(fileName, UposLineDisplayConst.DISP_BM_ASIS, alignmentX, alignmentY);
             }
         }
         public override void DisplayBitmap(String fileName, int width, int alignmentX, int alignmentY)
@@ -826,7 +826,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = DisplayBitmap(fileName, width, alignmentX, alignmentY, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -839,7 +839,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = DisplayText(data, 0, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -859,7 +859,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     case DisplayTextMode.Reverse: lAttribute = 1; break;
                 }
                 int lRC = DisplayText(data, lAttribute, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -872,7 +872,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = DisplayTextAt(row, column, data, 0, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -894,7 +894,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     case DisplayTextMode.Reverse: lAttribute = 1; break;
                 }
                 int lRC = DisplayTextAt(row, column, data, lAttribute, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -936,7 +936,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5012, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -963,7 +963,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         iValue = 1;
                     }
                     int lRC = SetPropertyNumber(5022, iValue, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -1000,7 +1000,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         default: lMarqueeFormat = 1; break;
                     }
                     int lRC = SetPropertyNumber(5017, lMarqueeFormat, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -1022,7 +1022,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5013, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -1067,7 +1067,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         default: lMarqueeType = 0; break;
                     }
                     int lRC = SetPropertyNumber(5014, lMarqueeType, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -1089,7 +1089,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5015, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -1124,7 +1124,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 int lRCEX = 0;
                 CheckOpen();
                 int lRC = ReadCharacterAtCursor(out value, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                         throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1138,7 +1138,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = RefreshDisplayWindow(window, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1169,7 +1169,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     int lRCEX = 0;
                     int lRC = SetPropertyNumber(5025, value, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -1214,7 +1214,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     default: lDir = 3; break;
                 }
                 int lRC = ScrollText(lDir, units, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1226,8 +1226,8 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lRCEX = 0;
-                int lRC = SetBitmap(bitmapNumber, fileName, LxConst.JPOS_BM_ASIS, alignmentX, alignmentY, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                int lRC = SetBitmap(bitmapNumber, fileName, UposLineDisplayConst.DISP_BM_ASIS, alignmentX, alignmentY, out lRCEX, DLLHandler);
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1240,7 +1240,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = SetBitmap(bitmapNumber, fileName, width, alignmentX, alignmentY, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1260,7 +1260,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     case DisplaySetDescriptor.Off: lAttribute = 0; break;
                 }
                 int lRC = SetDescriptor(descriptor, lAttribute, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1278,11 +1278,11 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 GetPropertyNumber(501, out lValue, DLLHandler);
                 switch (lValue)
                 {
-                    case LxConst.JPOS_PR_ADVANCED:
+                    case UposConst.UPOS_PR_ADVANCED:
                         return PowerReporting.Advanced;
-                    case LxConst.JPOS_PR_STANDARD:
+                    case UposConst.UPOS_PR_STANDARD:
                         return PowerReporting.Standard;
-                    case LxConst.JPOS_PR_NONE:
+                    case UposConst.UPOS_PR_NONE:
                         return PowerReporting.None;
                     default:
                         return PowerReporting.None;
@@ -1316,17 +1316,17 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             lock (this)
             {
                 CheckOpen();
-                int lLevel = LxConst.JPOS_CH_INTERNAL;
+                int lLevel = UposConst.UPOS_CH_INTERNAL;
                 int lRCEX = 0;
                 switch (level)
                 {
-                    case HealthCheckLevel.Internal: lLevel = LxConst.JPOS_CH_INTERNAL; break;
-                    case HealthCheckLevel.External: lLevel = LxConst.JPOS_CH_EXTERNAL; break;
-                    case HealthCheckLevel.Interactive: lLevel = LxConst.JPOS_CH_INTERACTIVE; break;
-                    default: lLevel = LxConst.JPOS_CH_INTERNAL; break;
+                    case HealthCheckLevel.Internal: lLevel = UposConst.UPOS_CH_INTERNAL; break;
+                    case HealthCheckLevel.External: lLevel = UposConst.UPOS_CH_EXTERNAL; break;
+                    case HealthCheckLevel.Interactive: lLevel = UposConst.UPOS_CH_INTERACTIVE; break;
+                    default: lLevel = UposConst.UPOS_CH_INTERNAL; break;
                 }
                 int lRC = CheckHealth(lLevel, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1355,7 +1355,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = Claim(timeout, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1381,7 +1381,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = Close(out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1423,7 +1423,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         iValue = 1;
                     }
                     int lRC = SetPropertyNumber(3, iValue, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -1468,7 +1468,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         iValue = 1;
                     }
                     int lRC = SetPropertyNumber(4, iValue, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -1532,7 +1532,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         iValue = 1;
                     }
                     int lRC = SetPropertyNumber(13, iValue, out lRCEX, DLLHandler);
-                    if (lRC != LxConst.JPOS_SUCCESS)
+                    if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
                     }
@@ -1549,11 +1549,11 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 GetPropertyNumber(14, out lValue, DLLHandler);
                 switch (lValue)
                 {
-                    case LxConst.JPOS_PS_OFF:
+                    case UposConst.UPOS_PS_OFF:
                         return PowerState.Off;
                     case 2004:
                         return PowerState.OffOffline;
-                    case LxConst.JPOS_PS_ONLINE:
+                    case UposConst.UPOS_PS_ONLINE:
                         return PowerState.Online;
                     default:
                         return PowerState.Unknown;
@@ -1568,7 +1568,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = Release(out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1582,7 +1582,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 int lRCEX = 0;
                 int lRC = ResetStatistics(statistic, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1605,7 +1605,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 }
                 int lRCEX = 0;
                 int lRC = ResetStatistics(lStatistics.ToString(), out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }          
@@ -1635,7 +1635,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 }
                 int lRCEX = 0;
                 int lRC = ResetStatistics(lStatistics, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1649,7 +1649,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 int lRC = ResetStatistics("", out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1666,7 +1666,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 string data = "";
                 IntPtr pBuf = IntPtr.Zero;
                 int lRC = RetrieveStatistics(stat, ref pBuf, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1696,7 +1696,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 string data = "";
                 IntPtr pBuf = IntPtr.Zero;
                 int lRC = RetrieveStatistics(stat, ref pBuf, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1731,7 +1731,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 string data = "";
                 IntPtr pBuf = IntPtr.Zero;
                 int lRC = RetrieveStatistics(lStatistics, ref pBuf, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1751,7 +1751,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 string data = "";
                 IntPtr pBuf = IntPtr.Zero;
                 int lRC = RetrieveStatistics("", ref pBuf, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1787,13 +1787,13 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 GetPropertyNumber(9, out lValue, DLLHandler);
                 switch (lValue)
                 {
-                    case LxConst.JPOS_S_BUSY:
+                    case UposConst.UPOS_S_BUSY:
                         return ControlState.Busy;
-                    case LxConst.JPOS_S_CLOSED:
+                    case UposConst.UPOS_S_CLOSED:
                         return ControlState.Closed;
-                    case LxConst.JPOS_S_ERROR:
+                    case UposConst.UPOS_S_ERROR:
                         return ControlState.Error;
-                    case LxConst.JPOS_S_IDLE:
+                    case UposConst.UPOS_S_IDLE:
                         return ControlState.Idle;
                     default:
                         return ControlState.Idle;
@@ -1848,7 +1848,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 buff.Append(value.ToString());
                 string str = buff.ToString();  
                 int lRC = UpdateStatistics(str, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1881,7 +1881,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 buff.Append(value.ToString());
                 string str = buff.ToString();  
                 int lRC = UpdateStatistics(str, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1907,7 +1907,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 }
                 string str = buff.ToString();  
                 int lRC = UpdateStatistics(str, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1922,7 +1922,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 int lFirmware = 0;
                 CheckOpenClaimEnabled();
                 int lRC = CompareFirmwareVersion(firmwareFileName, out lFirmware, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
@@ -1959,7 +1959,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 int lRCEX = 0;
                 CheckOpenClaimEnabled();
                 int lRC = UpdateFirmware(firmwareFileName, out lRCEX, DLLHandler);
-                if (lRC != LxConst.JPOS_SUCCESS)
+                if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
