@@ -21,6 +21,7 @@ namespace OpenDrawer {
 
                 DeviceInfo cdi = posExplorer.GetDevice("CashDrawer", "CashDrawer1");
                 posCommonCD = posExplorer.CreateInstance(cdi);
+                posCommonCD.StatusUpdateEvent += new StatusUpdateEventHandler(co_OnStatusUpdateEvent);
 
                 CashDrawer cd = (CashDrawer)posCommonCD;
 

@@ -34,6 +34,7 @@ namespace QueryContent
                 DeviceInfo devInfo = posExplorer.GetDevice(DeviceType.ElectronicJournal, "ElectronicJournal1");
 
                 posCommonEJ = posExplorer.CreateInstance(devInfo);
+                posCommonEJ.StatusUpdateEvent += new StatusUpdateEventHandler(co_OnStatusUpdateEvent);
                 ElectronicJournal ej = (ElectronicJournal)posCommonEJ;
 
                 Console.WriteLine("Performing Open() method ");
