@@ -1,7 +1,7 @@
 // Stand-in for POS for .NET's PosExplorer. It finds the logical devices in a configuration file
-// (the POS_CONFIGURATION environment variable names it; else PosConfiguration.xml beside this
-// assembly) and the service-object classes by their ServiceObject attribute in the assemblies
-// beside this one.
+// (the POS_CONFIGURATION environment variable names it; else PosConfiguration.xml beside the
+// program) and the service-object classes by their ServiceObject attribute in the assemblies
+// beside the program.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,7 +30,7 @@ namespace Microsoft.PointOfService
     {
         static string Folder
         {
-            get { return Path.GetDirectoryName(typeof(PosExplorer).Assembly.Location); }
+            get { return AppDomain.CurrentDomain.BaseDirectory; }
         }
 
         public DeviceInfo GetDevice(string type, string logicalName)
@@ -76,7 +76,7 @@ namespace Microsoft.PointOfService
         {
             try
             {
-                Assembly assembly = Assembly.LoadFrom(file);
+                Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file));
                 foreach (AssemblyName reference in assembly.GetReferencedAssemblies())
                 {
                     if (reference.Name == typeof(PosExplorer).Assembly.GetName().Name)
