@@ -17,7 +17,7 @@ namespace FiscalDriverSuite.Tests
         {
             Folder = Path.Combine(Path.GetTempPath(), "fiscal-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
-            File.Copy(Path.Combine(Bin, "journal.txt"), Path.Combine(Folder, "journal.txt"));
+            File.Copy(Path.Combine(Bin, "shipped-journal.txt"), Path.Combine(Folder, "journal.txt"));
             string config = File.ReadAllText(Path.Combine(Bin, "PosConfiguration.xml")).Replace("Value=\".\"", "Value=\"" + Folder + "\"");
             File.WriteAllText(Path.Combine(Folder, "PosConfiguration.xml"), config);
             Environment.SetEnvironmentVariable("POS_CONFIGURATION", Path.Combine(Folder, "PosConfiguration.xml"));
