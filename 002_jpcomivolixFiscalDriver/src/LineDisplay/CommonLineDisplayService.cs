@@ -856,7 +856,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     case DisplayTextMode.Blink: lAttribute = 1; break;
                     case DisplayTextMode.Blink | DisplayTextMode.Reverse: lAttribute = 3; break;
                     case DisplayTextMode.Normal: lAttribute = 0; break;
-                    case DisplayTextMode.Reverse: lAttribute = 1; break;
+                    case DisplayTextMode.Reverse: lAttribute = 2; break;
                 }
                 int lRC = DisplayText(data, lAttribute, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
@@ -891,7 +891,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     case DisplayTextMode.Blink: lAttribute = 1; break;
                     case DisplayTextMode.Blink | DisplayTextMode.Reverse: lAttribute = 3; break;
                     case DisplayTextMode.Normal: lAttribute = 0; break;
-                    case DisplayTextMode.Reverse: lAttribute = 1; break;
+                    case DisplayTextMode.Reverse: lAttribute = 2; break;
                 }
                 int lRC = DisplayTextAt(row, column, data, lAttribute, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
@@ -1932,13 +1932,13 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     case 4:
                         lResult = CompareFirmwareResult.Different;
                         break;
-                    case 3:
+                    case 2:
                         lResult = CompareFirmwareResult.Same;
                         break;
                     case 1:
                         lResult = CompareFirmwareResult.Earlier;
                         break;
-                    case 2:
+                    case 3:
                         lResult = CompareFirmwareResult.Later;
                         break;
                     case 5:
