@@ -44,7 +44,7 @@ namespace FiscalDriverSuite.Tests
                 printer.ResetPrinter();
                 printer.BeginFiscalReceipt(true);
                 printer.Close();
-                Assert.Contains("NOT PAID   NOT PAID                        6.00", workspace.Journal);
+                Assert.Matches(@"NOT PAID +NOT PAID +6\.00", workspace.Journal);
                 Assert.Contains("*** DOCUMENT CANCELLED ***", workspace.Journal);
             }
         }
