@@ -112,62 +112,32 @@ namespace jp.co.mivolix.FiscalDriver.FiscalPrinter
         #region Fiscal printer methods
         public override void ResetPrinter()
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(ResetPrinter(out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => ResetPrinter(out lRCEX, DLLHandler));
         }
 
         public override void BeginFiscalReceipt(bool printHeader)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(BeginFiscalReceipt(printHeader ? 1 : 0, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => BeginFiscalReceipt(printHeader ? 1 : 0, out lRCEX, DLLHandler));
         }
 
         public override void EndFiscalReceipt(bool printHeader)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(EndFiscalReceipt(printHeader ? 1 : 0, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => EndFiscalReceipt(printHeader ? 1 : 0, out lRCEX, DLLHandler));
         }
 
         public override void BeginNonFiscal()
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(BeginNonFiscal(out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => BeginNonFiscal(out lRCEX, DLLHandler));
         }
 
         public override void EndNonFiscal()
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(EndNonFiscal(out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => EndNonFiscal(out lRCEX, DLLHandler));
         }
 
         public override void PrintNormal(FiscalPrinterStations station, string data)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintNormal((int)station, data, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintNormal((int)station, data, out lRCEX, DLLHandler));
         }
 
         public override FiscalDataItem GetData(FiscalData dataItem, int optionalArgs)
@@ -199,142 +169,72 @@ namespace jp.co.mivolix.FiscalDriver.FiscalPrinter
 
         public override void PrintRecItem(string description, decimal price, int quantity, int vatInfo, decimal unitPrice, string unitName)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecItem(description, ToCurrency(price), quantity, vatInfo, ToCurrency(unitPrice), unitName, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecItem(description, ToCurrency(price), quantity, vatInfo, ToCurrency(unitPrice), unitName, out lRCEX, DLLHandler));
         }
 
         public override void PrintRecItemVoid(string description, decimal price, int quantity, int vatInfo, decimal unitPrice, string unitName)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecItemVoid(description, ToCurrency(price), quantity, vatInfo, ToCurrency(unitPrice), unitName, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecItemVoid(description, ToCurrency(price), quantity, vatInfo, ToCurrency(unitPrice), unitName, out lRCEX, DLLHandler));
         }
 
         public override void PrintRecItemRefund(string description, decimal amount, int quantity, int vatInfo, decimal unitAmount, string unitName)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecItemRefund(description, ToCurrency(amount), quantity, vatInfo, ToCurrency(unitAmount), unitName, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecItemRefund(description, ToCurrency(amount), quantity, vatInfo, ToCurrency(unitAmount), unitName, out lRCEX, DLLHandler));
         }
 
         public override void PrintRecItemRefundVoid(string description, decimal amount, int quantity, int vatInfo, decimal unitAmount, string unitName)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecItemRefundVoid(description, ToCurrency(amount), quantity, vatInfo, ToCurrency(unitAmount), unitName, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecItemRefundVoid(description, ToCurrency(amount), quantity, vatInfo, ToCurrency(unitAmount), unitName, out lRCEX, DLLHandler));
         }
 
         public override void PrintRecItemAdjustment(FiscalAdjustment adjustmentType, string description, decimal amount, int vatInfo)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecItemAdjustment((int)adjustmentType, description, ToCurrency(amount), vatInfo, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecItemAdjustment((int)adjustmentType, description, ToCurrency(amount), vatInfo, out lRCEX, DLLHandler));
         }
 
         public override void PrintRecItemAdjustmentVoid(FiscalAdjustment adjustmentType, string description, decimal amount, int vatInfo)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecItemAdjustmentVoid((int)adjustmentType, description, ToCurrency(amount), vatInfo, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecItemAdjustmentVoid((int)adjustmentType, description, ToCurrency(amount), vatInfo, out lRCEX, DLLHandler));
         }
 
         public override void PrintRecMessage(string message)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecMessage(message, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecMessage(message, out lRCEX, DLLHandler));
         }
 
         public override void PrintRecNotPaid(string description, decimal amount)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecNotPaid(description, ToCurrency(amount), out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecNotPaid(description, ToCurrency(amount), out lRCEX, DLLHandler));
         }
 
         public override void PrintRecRefund(string description, decimal amount, int vatInfo)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecRefund(description, ToCurrency(amount), vatInfo, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecRefund(description, ToCurrency(amount), vatInfo, out lRCEX, DLLHandler));
         }
 
         public override void PrintRecRefundVoid(string description, decimal amount, int vatInfo)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecRefundVoid(description, ToCurrency(amount), vatInfo, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecRefundVoid(description, ToCurrency(amount), vatInfo, out lRCEX, DLLHandler));
         }
 
         public override void PrintRecSubtotal(decimal amount)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecSubtotal(ToCurrency(amount), out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecSubtotal(ToCurrency(amount), out lRCEX, DLLHandler));
         }
 
         public override void PrintRecSubtotalAdjustment(FiscalAdjustment adjustmentType, string description, decimal amount)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecSubtotalAdjustment((int)adjustmentType, description, ToCurrency(amount), out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecSubtotalAdjustment((int)adjustmentType, description, ToCurrency(amount), out lRCEX, DLLHandler));
         }
 
         public override void PrintRecSubtotalAdjustVoid(FiscalAdjustment adjustmentType, decimal amount)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecSubtotalAdjustVoid((int)adjustmentType, ToCurrency(amount), out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecSubtotalAdjustVoid((int)adjustmentType, ToCurrency(amount), out lRCEX, DLLHandler));
         }
 
         public override void PrintRecTotal(decimal total, decimal payment, string description)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(PrintRecTotal(ToCurrency(total), ToCurrency(payment), description, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => PrintRecTotal(ToCurrency(total), ToCurrency(payment), description, out lRCEX, DLLHandler));
         }
         #endregion
 
@@ -372,49 +272,29 @@ namespace jp.co.mivolix.FiscalDriver.FiscalPrinter
 
         public override void Claim(int timeout)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(Claim(timeout, out lRCEX, DLLHandler), lRCEX);
-                bClaimed = true;
-            }
+            Call((out int lRCEX) => Claim(timeout, out lRCEX, DLLHandler));
+            bClaimed = true;
         }
 
         public override void Release()
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(Release(out lRCEX, DLLHandler), lRCEX);
-                bClaimed = false;
-                bEnabled = false;
-            }
+            Call((out int lRCEX) => Release(out lRCEX, DLLHandler));
+            bClaimed = false;
+            bEnabled = false;
         }
 
         public override void Close()
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(Close(out lRCEX, DLLHandler), lRCEX);
-                bEnabled = false;
-                bClaimed = false;
-                bOpened = false;
-            }
+            Call((out int lRCEX) => Close(out lRCEX, DLLHandler));
+            bEnabled = false;
+            bClaimed = false;
+            bOpened = false;
         }
 
         public override string CheckHealth(HealthCheckLevel level)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(CheckHealth((int)level, out lRCEX, DLLHandler), lRCEX);
-                return CheckHealthText;
-            }
+            Call((out int lRCEX) => CheckHealth((int)level, out lRCEX, DLLHandler));
+            return CheckHealthText;
         }
 
         /// <summary>
@@ -684,22 +564,12 @@ namespace jp.co.mivolix.FiscalDriver.FiscalPrinter
 
         private void ResetStatisticsImpl(string statistics)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(ResetStatistics(statistics, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => ResetStatistics(statistics, out lRCEX, DLLHandler));
         }
 
         private void UpdateStatisticsImpl(string statistics)
         {
-            lock (this)
-            {
-                CheckOpen();
-                int lRCEX;
-                Check(UpdateStatistics(statistics, out lRCEX, DLLHandler), lRCEX);
-            }
+            Call((out int lRCEX) => UpdateStatistics(statistics, out lRCEX, DLLHandler));
         }
 
         private int GetNumber(int index)
@@ -735,6 +605,19 @@ namespace jp.co.mivolix.FiscalDriver.FiscalPrinter
             string text = Marshal.PtrToStringUni(pBuffer);
             DeleteBSTRBuffer(ref pBuffer, DLLHandler);
             return text;
+        }
+
+        private delegate int NativeCall(out int lRCEX);
+
+        /// <summary>Makes one call of the device on an opened service object and throws what it refuses.</summary>
+        private void Call(NativeCall call)
+        {
+            lock (this)
+            {
+                CheckOpen();
+                int lRCEX;
+                Check(call(out lRCEX), lRCEX);
+            }
         }
 
         private void Check(int lRC, int lRCEX)
