@@ -12,17 +12,15 @@ namespace Microsoft.PointOfService
 {
     public class DeviceInfo
     {
-        internal DeviceInfo(string type, string serviceObjectName, string logicalName, Dictionary<string, string> properties)
+        internal DeviceInfo(string type, string serviceObjectName, Dictionary<string, string> properties)
         {
             Type = type;
             ServiceObjectName = serviceObjectName;
-            LogicalName = logicalName;
             Properties = properties;
         }
 
         public string Type { get; private set; }
         public string ServiceObjectName { get; private set; }
-        public string LogicalName { get; private set; }
         internal Dictionary<string, string> Properties { get; private set; }
     }
 
@@ -49,7 +47,7 @@ namespace Microsoft.PointOfService
                 {
                     properties[property.GetAttribute("Name")] = property.GetAttribute("Value");
                 }
-                return new DeviceInfo(type, device.GetAttribute("ServiceObject"), logicalName, properties);
+                return new DeviceInfo(type, device.GetAttribute("ServiceObject"), properties);
             }
             throw new PosControlException("No " + type + " device named " + logicalName, ErrorCode.NoExist);
         }

@@ -19,12 +19,10 @@ namespace Microsoft.PointOfService
         {
             DeviceType = deviceType;
             Name = name;
-            Description = description;
         }
 
         public string DeviceType { get; private set; }
         public string Name { get; private set; }
-        public string Description { get; private set; }
     }
 
     public enum ErrorCode
@@ -98,8 +96,8 @@ namespace Microsoft.PointOfService
         }
 
         public int EventNumber { get; private set; }
-        public int Data { get; set; }
-        public object Object { get; set; }
+        public int Data { get; private set; }
+        public object Object { get; private set; }
     }
 
     public class DataEventArgs : EventArgs
