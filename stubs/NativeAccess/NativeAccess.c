@@ -46,7 +46,7 @@ typedef struct Device {
     /* cash drawer */
     int drawer_open;
     /* line display */
-    Window win[5]; int current, descriptors[8], glyphs, bitmaps[21];
+    Window win[5]; int current;
     /* electronic journal */
     pthread_t job; int job_running, job_print, job_cancel, output_id;
     char job_file[1024], job_from[256], job_to[256];
@@ -929,7 +929,6 @@ EXPORT int SetDescriptor(int descriptor, int attribute, int *rcex, Device *d)
 {
     if (!d->enabled) return fail(d, rcex, E_DISABLED, 0, "The device is not enabled");
     if (descriptor < 0 || descriptor >= 8) return fail(d, rcex, E_ILLEGAL, 0, "No descriptor %d", descriptor);
-    d->descriptors[descriptor] = attribute;
     show(d, "descriptor %d: %s", descriptor, attribute == 2 ? "blink" : attribute ? "on" : "off");
     return ok(d, rcex);
 }
@@ -937,7 +936,6 @@ EXPORT int SetDescriptor(int descriptor, int attribute, int *rcex, Device *d)
 EXPORT int ClearDescriptors(int *rcex, Device *d)
 {
     if (!d->enabled) return fail(d, rcex, E_DISABLED, 0, "The device is not enabled");
-    memset(d->descriptors, 0, sizeof d->descriptors);
     show(d, "descriptors off");
     return ok(d, rcex);
 }
@@ -989,7 +987,6 @@ EXPORT int DefineGlyph(int code, const wchar *glyph, int *rcex, Device *d)
 {
     if (!d->enabled) return fail(d, rcex, E_DISABLED, 0, "The device is not enabled");
     if (code < 0xE000 || code > 0xE0FF) return fail(d, rcex, E_ILLEGAL, 0, "Glyph code %X is outside E000-E0FF", code);
-    d->glyphs++;
     show(d, "glyph %X defined", code);
     return ok(d, rcex);
 }
@@ -1001,7 +998,7 @@ static int bitmap(Device *d, int number, const wchar *file, int *rcex)
     if (!d->enabled) rc = fail(d, rcex, E_DISABLED, 0, "The device is not enabled");
     else if (number < 0 || number > 20) rc = fail(d, rcex, E_ILLEGAL, 0, "No bitmap %d", number);
     else if (name[0] && access(name, R_OK)) rc = fail(d, rcex, E_NOEXIST, 0, "No bitmap file %s", name);
-    else if (number) { d->bitmaps[number] = name[0] != 0; show(d, "bitmap %d: %s", number, name); }
+    else if (number) show(d, "bitmap %d: %s", number, name);
     else show(d, "[bitmap %s]", name);
     free(name);
     return rc;
