@@ -26,7 +26,7 @@ namespace FiscalDriverSuite.Tests
         /// <summary>The box that CheckHealth shows is found by its title and dismissed with Return.</summary>
         static int CheckHealthWithBox(Workspace workspace, string program, string arguments, string title)
         {
-            string script = "mono " + program + " " + arguments + " & pid=$!; xdotool search --sync --name '^" + title
+            string script = "mono " + program + " " + arguments + " & pid=$!; xdotool search --sync --onlyvisible --name '^" + title
                 + "$' windowfocus --sync key Return; wait $pid";
             return workspace.Run("timeout", "120 xvfb-run -a sh -c \"" + script + "\"").Item1;
         }
