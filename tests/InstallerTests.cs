@@ -21,7 +21,7 @@ namespace FiscalDriverSuite.Tests
             }
 
             public Workspace Workspace;
-            public string InstallFolder { get { return Path.Combine(Workspace.Folder, "drv"); } }
+            public string InstallFolder { get { return Path.Combine(Workspace.Folder, "FiscalDrv"); } }
             public string SetupPOS { get { return Path.Combine(InstallFolder, "SetupPOS"); } }
             public string DriverFolder { get { return Path.Combine(Workspace.Folder, "all", "Application Data", "MIVOLIX", "UPOSDriverForFiscal"); } }
             public string DataFolder { get { return Path.Combine(DriverFolder, "OPOS.NET"); } }

@@ -16,10 +16,15 @@ namespace RunInstaller
         public static int Main(string[] args)
         {
             bool uninstall = Array.IndexOf(args, "/u") >= 0;
-            // Mono's InstallContext keeps a leading slash in the parameter's name, so it is taken off here.
-            string[] parameters = Array.ConvertAll(Array.FindAll(args, a => a != "/u"), a => a.TrimStart('/', '-'));
             OPOSDotNetInstaller.OPOSDotNetInstaller installer = new OPOSDotNetInstaller.OPOSDotNetInstaller();
-            installer.Context = new InstallContext(null, parameters);
+            installer.Context = new InstallContext();
+            // The parameters are filled here rather than by Mono's InstallContext parser, which lowercases
+            // their values as well as their names and so loses the case of the folders' paths.
+            foreach (string argument in Array.FindAll(args, a => a != "/u"))
+            {
+                string[] parameter = argument.TrimStart('/', '-').Split(new[] { '=' }, 2);
+                installer.Context.Parameters[parameter[0]] = parameter.Length > 1 ? parameter[1] : "";
+            }
             string stateFile = Path.ChangeExtension(typeof(OPOSDotNetInstaller.OPOSDotNetInstaller).Assembly.Location, ".InstallState");
             BinaryFormatter formatter = new BinaryFormatter();
             if (uninstall)
