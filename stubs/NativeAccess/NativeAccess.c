@@ -1031,15 +1031,19 @@ static const char *money(currency amount, char *out)
     return out;
 }
 
-static int wrong_state(Device *d, int *rcex, const char *call)
-{
-    return fail(d, rcex, E_EXTENDED, EFPTR_WRONG_STATE, "%s is not allowed in printer state %d", call, d->state);
-}
-
 static int printer_ready(Device *d, int *rcex)
 {
     if (!d->enabled) return fail(d, rcex, E_DISABLED, 0, "The device is not enabled");
     return ok(d, rcex);
+}
+
+/* The printer is enabled and its state is one of first..last; else the call is refused. */
+static int printer_in(Device *d, int *rcex, int first, int last, const char *call)
+{
+    int rc = printer_ready(d, rcex);
+    if (!rc && (d->state < first || d->state > last))
+        rc = fail(d, rcex, E_EXTENDED, EFPTR_WRONG_STATE, "%s is not allowed in printer state %d", call, d->state);
+    return rc;
 }
 
 EXPORT int ResetPrinter(int *rcex, Device *d)
@@ -1055,9 +1059,8 @@ EXPORT int ResetPrinter(int *rcex, Device *d)
 EXPORT int BeginFiscalReceipt(int printHeader, int *rcex, Device *d)
 {
     char date[32], line[64];
-    int rc = printer_ready(d, rcex);
+    int rc = printer_in(d, rcex, PS_MONITOR, PS_MONITOR, "BeginFiscalReceipt");
     if (rc) return rc;
-    if (d->state != PS_MONITOR) return wrong_state(d, rcex, "BeginFiscalReceipt");
     if (d->receipts == 0) {
         now(date, "%Y%m%d%H%M%S");
         snprintf(line, sizeof line, "#S %d %s", d->zreports + 1, date);
@@ -1077,8 +1080,7 @@ EXPORT int BeginFiscalReceipt(int printHeader, int *rcex, Device *d)
 static int rec_line(Device *d, int *rcex, const char *kind, const wchar *description, currency amount, int sign)
 {
     char *text = narrow(description), shown[40];
-    int rc = printer_ready(d, rcex);
-    if (!rc && d->state != PS_RECEIPT) rc = wrong_state(d, rcex, kind);
+    int rc = printer_in(d, rcex, PS_RECEIPT, PS_RECEIPT, kind);
     if (!rc) {
         d->due += sign * amount;
         print_line(d, "%-10s %-20s %12s", kind, text, money(sign * amount, shown));
@@ -1135,18 +1137,16 @@ EXPORT int PrintRecSubtotalAdjustVoid(int type, currency amount, int *rcex, Devi
 EXPORT int PrintRecSubtotal(currency amount, int *rcex, Device *d)
 {
     char shown[40];
-    int rc = printer_ready(d, rcex);
+    int rc = printer_in(d, rcex, PS_RECEIPT, PS_RECEIPT, "PrintRecSubtotal");
     if (rc) return rc;
-    if (d->state != PS_RECEIPT) return wrong_state(d, rcex, "PrintRecSubtotal");
     print_line(d, "SUBTOTAL %33s", money(d->due, shown));
     return 0;
 }
 
 EXPORT int PrintRecMessage(const wchar *message, int *rcex, Device *d)
 {
-    int rc = printer_ready(d, rcex);
+    int rc = printer_in(d, rcex, PS_RECEIPT, PS_ENDING, "PrintRecMessage");
     if (rc) return rc;
-    if (d->state < PS_RECEIPT || d->state > PS_ENDING) return wrong_state(d, rcex, "PrintRecMessage");
     char *text = narrow(message);
     print_line(d, "%s", text);
     free(text);
@@ -1158,9 +1158,8 @@ EXPORT int PrintRecMessage(const wchar *message, int *rcex, Device *d)
 static int pay(Device *d, int *rcex, const char *kind, const wchar *description, currency amount)
 {
     char *text = narrow(description), shown[40];
-    int rc = printer_ready(d, rcex);
+    int rc = printer_in(d, rcex, PS_RECEIPT, PS_TOTAL, kind);
     currency due = d->due < 0 ? -d->due : d->due;
-    if (!rc && d->state != PS_RECEIPT && d->state != PS_TOTAL) rc = wrong_state(d, rcex, kind);
     if (!rc) {
         if (d->state == PS_RECEIPT) print_line(d, "TOTAL %36s", money(due, shown));
         d->paid += amount;
@@ -1179,16 +1178,14 @@ EXPORT int PrintRecTotal(currency total, currency payment, const wchar *descript
 
 EXPORT int PrintRecNotPaid(const wchar *description, currency amount, int *rcex, Device *d)
 {
-    int rc = printer_ready(d, rcex);
-    if (!rc && d->state != PS_TOTAL) return wrong_state(d, rcex, "PrintRecNotPaid");
+    int rc = printer_in(d, rcex, PS_TOTAL, PS_TOTAL, "PrintRecNotPaid");
     return rc ? rc : pay(d, rcex, "NOT PAID", description, amount);
 }
 
 EXPORT int EndFiscalReceipt(int printHeader, int *rcex, Device *d)
 {
-    int rc = printer_ready(d, rcex);
+    int rc = printer_in(d, rcex, PS_ENDING, PS_ENDING, "EndFiscalReceipt");
     if (rc) return rc;
-    if (d->state != PS_ENDING) return wrong_state(d, rcex, "EndFiscalReceipt");
     Receipt *r = &d->done[d->nreceipts++ % 256];
     *r = (Receipt){ d->receipts, d->zreports + 1, (int)(d->due < 0 ? -d->due : d->due), d->refund_pending, 0, 0, "" };
     now(r->date, "%d%m%Y");
@@ -1202,9 +1199,8 @@ EXPORT int EndFiscalReceipt(int printHeader, int *rcex, Device *d)
 
 EXPORT int BeginNonFiscal(int *rcex, Device *d)
 {
-    int rc = printer_ready(d, rcex);
+    int rc = printer_in(d, rcex, PS_MONITOR, PS_MONITOR, "BeginNonFiscal");
     if (rc) return rc;
-    if (d->state != PS_MONITOR) return wrong_state(d, rcex, "BeginNonFiscal");
     d->state = PS_NONFISCAL;
     print_line(d, "NON FISCAL DOCUMENT");
     return 0;
@@ -1212,9 +1208,8 @@ EXPORT int BeginNonFiscal(int *rcex, Device *d)
 
 EXPORT int PrintNormal(int station, const wchar *data, int *rcex, Device *d)
 {
-    int rc = printer_ready(d, rcex);
+    int rc = printer_in(d, rcex, PS_NONFISCAL, PS_NONFISCAL, "PrintNormal");
     if (rc) return rc;
-    if (d->state != PS_NONFISCAL) return wrong_state(d, rcex, "PrintNormal");
     char *text = narrow(data);
     print_line(d, "%s", text);
     free(text);
@@ -1223,9 +1218,8 @@ EXPORT int PrintNormal(int station, const wchar *data, int *rcex, Device *d)
 
 EXPORT int EndNonFiscal(int *rcex, Device *d)
 {
-    int rc = printer_ready(d, rcex);
+    int rc = printer_in(d, rcex, PS_NONFISCAL, PS_NONFISCAL, "EndNonFiscal");
     if (rc) return rc;
-    if (d->state != PS_NONFISCAL) return wrong_state(d, rcex, "EndNonFiscal");
     d->state = PS_MONITOR;
     print_line(d, "END OF NON FISCAL DOCUMENT");
     return 0;
