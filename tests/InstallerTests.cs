@@ -73,6 +73,35 @@ namespace FiscalDriverSuite.Tests
         }
 
         [Fact]
+        public void UninstallStripsThePathWhenTheDataFolderWasNeverMade()
+        {
+            using (Workspace workspace = new Workspace())
+            {
+                Setup setup = new Setup(workspace);
+                Directory.Delete(setup.DriverFolder, true);
+                setup.Run(false);
+                Assert.Equal(0, setup.Run(true).Item1);
+                Assert.DoesNotContain(setup.InstallFolder, setup.PathValue);
+            }
+        }
+
+        [Fact]
+        public void InstallAndUninstallKeepAnExpandablePathUnexpanded()
+        {
+            using (Workspace workspace = new Workspace())
+            {
+                Setup setup = new Setup(workspace);
+                string key = Path.Combine(workspace.Folder, "registry", "LocalMachine", "system", "currentcontrolset", "control", "session manager", "environment");
+                Directory.CreateDirectory(key);
+                File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"Path\" type=\"expand\">%SystemRoot%\\system32</value></values>");
+                setup.Run(false);
+                Assert.Contains("type=\"expand\">%SystemRoot%\\system32;" + setup.InstallFolder + "</value>", setup.PathValue);
+                setup.Run(true);
+                Assert.Contains("type=\"expand\">%SystemRoot%\\system32</value>", setup.PathValue);
+            }
+        }
+
+        [Fact]
         public void UninstallKeepsADataFolderThatStillHoldsFiles()
         {
             using (Workspace workspace = new Workspace())

@@ -94,10 +94,14 @@ namespace OPOSDotNetInstaller
             InstallInfo.Get.AddCopiedFile(ProgramDataPath + "trace.log");
 
             string pathValue = InstallInfo.Get.BaseInstallPath;
-            string env = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\Session Manager\Environment", "Path", null);
+            // Path is read unexpanded and written back in its own kind, so that references such as
+            // %SystemRoot% stay in it.
+            RegistryKey envKey = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\Environment");
+            string env = (string)envKey.GetValue("Path", null, RegistryValueOptions.DoNotExpandEnvironmentNames);
             // Appends with a leading semicolon, e.g. Path "C:\Windows" and folder "C:\Drv" give
             // "C:\Windows;C:\Drv"; Uninstall removes that same ";C:\Drv" text.
-            Registry.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\Session Manager\Environment", "Path", env + ";" + pathValue);
+            envKey.SetValue("Path", env + ";" + pathValue, env == null ? RegistryValueKind.String : envKey.GetValueKind("Path"));
+            envKey.Close();
             env = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\Session Manager\Environment", "Path", null);
 
             // Runs last so every recorded file goes into the state that Uninstall reads back.
@@ -119,18 +123,20 @@ namespace OPOSDotNetInstaller
             try
             {
                 // OPOS.NET is removed first, since its parent can only be empty once it is gone.
-                if (DirectoryEmpty(parentPath))
+                if (Directory.Exists(parentPath) && DirectoryEmpty(parentPath))
                 {
                     Directory.Delete(parentPath);
                 }
 
                 string pathValue = InstallInfo.Get.BaseInstallPath;
                 pathValue = ";" + pathValue;
-                string env = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\Session Manager\Environment", "Path", null);
+                RegistryKey envKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\Environment", true);
+                string env = (string)envKey.GetValue("Path", null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 // Removes the first match of the semicolon-prefixed folder; if it is absent,
                 // IndexOf gives -1, Remove throws and the catch leaves Path unchanged.
                 string replaceEnv = env.Remove(env.IndexOf(pathValue), pathValue.Length);
-                Registry.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\Session Manager\Environment", "Path", replaceEnv);
+                envKey.SetValue("Path", replaceEnv, envKey.GetValueKind("Path"));
+                envKey.Close();
             }
             catch (Exception) { }
 
