@@ -83,9 +83,24 @@ namespace FiscalDriverSuite.Tests
                 Assert.Equal(ErrorCode.NoExist, Assert.Throws<PosControlException>(() => display.DisplayBitmap(bitmap + ".none", 0, 0)).ErrorCode);
                 Assert.Equal(ErrorCode.Illegal, Assert.Throws<PosControlException>(() => display.SetBitmap(21, bitmap, 0, 0)).ErrorCode);
                 Assert.Equal(new[] { 997, 998 }, display.CharacterSetList);
+                Assert.Equal(DisplayCursors.Fixed | DisplayCursors.Block, display.CapCursorType);
                 DisplayScreenMode mode = Assert.Single(display.ScreenModeList);
                 Assert.Equal(2, mode.Rows);
                 Assert.Equal(20, mode.Columns);
+                display.Close();
+            }
+        }
+
+        [Fact]
+        public void StatusAndDirectIOEventsNeedNoHandler()
+        {
+            using (Workspace workspace = new Workspace())
+            {
+                LineDisplay display = workspace.Enabled<LineDisplay>("LineDisplay", "LineDisplay1");
+                display.DeviceEnabled = false;
+                display.PowerNotify = PowerNotification.Enabled;
+                display.DeviceEnabled = true;
+                Assert.Equal(7, display.DirectIO(5, 7, "hello").Data);
                 display.Close();
             }
         }

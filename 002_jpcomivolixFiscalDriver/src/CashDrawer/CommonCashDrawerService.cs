@@ -52,7 +52,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             int Command,
             ref int pData,
             int ObjectType,
-            out System.IntPtr pString,
+            ref System.IntPtr pString,
             int ObjectLength,
             out int lRCEX,
             IntPtr dllhandle);
@@ -492,11 +492,13 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 int n;
                 int rcex = 0;
                 IntPtr ptrMem;
+                IntPtr ptrReply;
                 if (obj is string)
                 {
                     string ptr = (String)obj;
                     ptrMem = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(ptr);
-                    n = DirectIO(command, ref data, 2, out ptrMem, ptr.Length, out rcex, this.DLLHandler);
+                    ptrReply = ptrMem;
+                    n = DirectIO(command, ref data, 2, ref ptrReply, ptr.Length, out rcex, this.DLLHandler);
                 }
                 else if (obj is byte[])
                 {
@@ -513,15 +515,25 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                         ptrMem = IntPtr.Zero;
                     }
 
-                    n = DirectIO(command, ref data, 1, out ptrMem, ptr.Length, out rcex, this.DLLHandler);
+                    ptrReply = ptrMem;
+                    n = DirectIO(command, ref data, 1, ref ptrReply, ptr.Length, out rcex, this.DLLHandler);
                 }
                 else
                 {
                     throw new Microsoft.PointOfService.PosControlException("The 3rd parameter is illegal.", Microsoft.PointOfService.ErrorCode.Failure);
                 }
+                // The device answers in a buffer of its own in place of the one it was given: this
+                // one is freed here, the device's by DeleteBSTRBuffer.
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(ptrMem);
                 if (n != 0)
                 {
                     throw this.CreatePosControlException(n, rcex);
+                }
+                if (ptrReply != ptrMem)
+                {
+                    if (obj is string) obj = System.Runtime.InteropServices.Marshal.PtrToStringUni(ptrReply);
+                    else System.Runtime.InteropServices.Marshal.Copy(ptrReply, (byte[])obj, 0, ((byte[])obj).Length);
+                    DeleteBSTRBuffer(ref ptrReply, this.DLLHandler);
                 }
                 Microsoft.PointOfService.DirectIOData result = new Microsoft.PointOfService.DirectIOData(data, obj);
                 return result;
@@ -642,6 +654,8 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 {
                     case 2002:
                         return Microsoft.PointOfService.PowerState.Off;
+                    case 2003:
+                        return Microsoft.PointOfService.PowerState.Offline;
                     case 2004:
                         return Microsoft.PointOfService.PowerState.OffOffline;
                     case 2001:

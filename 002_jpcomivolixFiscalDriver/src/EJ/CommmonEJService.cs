@@ -67,7 +67,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                                                   out int lResult, out int lRCEX, IntPtr dllHandle);
         [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
         protected static extern int DirectIO(int Command, ref int pData,
-                                              int ObjectType, out IntPtr pString,
+                                              int ObjectType, ref IntPtr pString,
                                               int ObjectLength, out int lRCEX, IntPtr dllhandle);
         [DllImport("ElectronicJournalNativeAccess.dll")]
         protected static extern void GetPropertyNumber(int PropIndex, out int lValue, IntPtr dllHandle);
@@ -520,22 +520,22 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                     out intStation,
                     DLLHandler);
 
-                ElectronicJournalStations station = ElectronicJournalStations.Journal;
+                ElectronicJournalStations station = 0;
 
                 if ((intStation & 0x04) == 0x04)
                 {
-                    station = ElectronicJournalStations.Slip;
+                    station |= ElectronicJournalStations.Slip;
                 }
-                else if ((intStation & 0x02) == 0x02)
+                if ((intStation & 0x02) == 0x02)
                 {
-                    station = ElectronicJournalStations.Receipt;
+                    station |= ElectronicJournalStations.Receipt;
                 }
-                else if ((intStation & 0x01) == 0x01)
+                if ((intStation & 0x01) == 0x01)
                 {
-                    station = ElectronicJournalStations.Journal;
+                    station |= ElectronicJournalStations.Journal;
                 }
 
-                return station;
+                return station != 0 ? station : ElectronicJournalStations.Journal;
             }
         }
 
@@ -1568,13 +1568,16 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 DirectIOData dirioData;
                 String pstrTemp;
                 byte[] pbinTemp;
+                IntPtr pInput;
+                IntPtr pReply;
 
                 if (obj is String)
                 {
                     pstrTemp = (String)obj;
                     IntPtr pPlrpstrString = Marshal.StringToHGlobalUni(pstrTemp);
 
-                    retval = DirectIO(command, ref data, 2, out pPlrpstrString, pstrTemp.Length, out lRCEX, DLLHandler);
+                    pInput = pReply = pPlrpstrString;
+                    retval = DirectIO(command, ref data, 2, ref pReply, pstrTemp.Length, out lRCEX, DLLHandler);
                 }
                 else if (obj is byte[])
                 {
@@ -1591,19 +1594,29 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                     {
                         pPlrpbinBuffer = System.IntPtr.Zero;
                     }
+                    pInput = pReply = pPlrpbinBuffer;
                     retval = DirectIO(command, ref data,
-                         1, out pPlrpbinBuffer, pbinTemp.Length, out lRCEX, DLLHandler);
+                         1, ref pReply, pbinTemp.Length, out lRCEX, DLLHandler);
                 }
                 else
                     throw new PosControlException("The 3rd parameter is illegal.",
                                     ErrorCode.Failure);
 
+                // The device answers in a buffer of its own in place of the one it was given: this
+                // one is freed here, the device's by DeleteBSTRBuffer.
+                Marshal.FreeHGlobal(pInput);
                 if (retval != (int)ErrorCode.Success)
                 {
                     throw CreatePosControlException(retval, lRCEX);
                 }
                 else
                 {
+                    if (pReply != pInput)
+                    {
+                        if (obj is String) obj = Marshal.PtrToStringUni(pReply);
+                        else Marshal.Copy(pReply, (byte[])obj, 0, ((byte[])obj).Length);
+                        DeleteBSTRBuffer(ref pReply, DLLHandler);
+                    }
                     dirioData = new DirectIOData(data, obj);
                 }
 
@@ -1758,6 +1771,9 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 {
                     case 2002:
                         return PowerState.Off;
+
+                    case 2003:
+                        return PowerState.Offline;
 
                     case 2004:
                         return PowerState.OffOffline;

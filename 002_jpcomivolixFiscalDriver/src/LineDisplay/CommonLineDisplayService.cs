@@ -50,7 +50,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
         protected static extern int CompareFirmwareVersion([MarshalAs(UnmanagedType.LPWStr)]  string FirmwareFileName, out int lResult, out int lRCEX, IntPtr dllHandle);
 
         [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
-        protected static extern int DirectIO(int Command, ref int pData, int ObjectType, out IntPtr pString, int ObjectLength, out int lRCEX, IntPtr dllhandle);
+        protected static extern int DirectIO(int Command, ref int pData, int ObjectType, ref IntPtr pString, int ObjectLength, out int lRCEX, IntPtr dllhandle);
 
         [DllImport("LineDisplayNativeAccess.dll")]
         protected static extern void GetPropertyNumber(int PropIndex, out int lValue, IntPtr dllHandle);
@@ -269,7 +269,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     case 16:    d = DisplayCursors.Reverse;     break;
                     case 8:     d = DisplayCursors.Underline;   break;
                     case 0:     d = DisplayCursors.None;        break;
-                    default:    d = DisplayCursors.None;        break;
+                    default:    d = (DisplayCursors)v;          break;
                 }
                 return d;
             }
@@ -675,7 +675,8 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lRCEX = 0;
-                System.Text.Encoding wAsciiEnc = new System.Text.ASCIIEncoding();
+                // Latin-1 keeps every byte of the pattern, 128 and above too, as one character.
+                System.Text.Encoding wAsciiEnc = System.Text.Encoding.GetEncoding(28591);
                 System.Text.Decoder enc = wAsciiEnc.GetDecoder();
 
                 char[] charData = new char[glyph.Length];
@@ -774,13 +775,15 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRC;
                 IntPtr pData;
+                IntPtr pReply;
 
                 if (obj is string)
                 {
                     String str = (String)obj;
                     pData = Marshal.StringToHGlobalUni(str);
 
-                    lRC = DirectIO(command, ref data, 2, out pData, str.Length, out lRCEX, DLLHandler);
+                    pReply = pData;
+                    lRC = DirectIO(command, ref data, 2, ref pReply, str.Length, out lRCEX, DLLHandler);
                 }
                 else if (obj is byte[])
                 {
@@ -795,16 +798,26 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     {
                         pData = IntPtr.Zero;
                     }
-                    lRC = DirectIO(command, ref data, 1, out pData, bArray.Length, out lRCEX, DLLHandler);
+                    pReply = pData;
+                    lRC = DirectIO(command, ref data, 1, ref pReply, bArray.Length, out lRCEX, DLLHandler);
                 }
                 else
                 {
                     throw new PosControlException("The 3rd parameter is illegal.", ErrorCode.Failure);
                 }
                 
+                // The device answers in a buffer of its own in place of the one it was given: this
+                // one is freed here, the device's by DeleteBSTRBuffer.
+                Marshal.FreeHGlobal(pData);
             if (lRC != UposConst.UPOS_SUCCESS)
             {
                 throw CreatePosControlException(lRC, lRCEX);
+            }
+            if (pReply != pData)
+            {
+                if (obj is string) obj = Marshal.PtrToStringUni(pReply);
+                else Marshal.Copy(pReply, (byte[])obj, 0, ((byte[])obj).Length);
+                DeleteBSTRBuffer(ref pReply, DLLHandler);
             }
 
             DirectIOData lRet = new DirectIOData(data, obj);
@@ -1551,6 +1564,8 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     case UposConst.UPOS_PS_OFF:
                         return PowerState.Off;
+                    case UposConst.UPOS_PS_OFFLINE:
+                        return PowerState.Offline;
                     case 2004:
                         return PowerState.OffOffline;
                     case UposConst.UPOS_PS_ONLINE:
@@ -1826,14 +1841,16 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
         private void inner_StatusUpdateEvent(int lEventParam1, IntPtr pCallbackParam)
         {
             StatusUpdateEventArgs e = new StatusUpdateEventArgs(lEventParam1);
-            this.appSUEEvent(this, e);
+            if (this.appSUEEvent != null)
+                this.appSUEEvent(this, e);
         }
 
         private void inner_DirectIOEvent(int lEventParam1, ref int plEventParam2, ref IntPtr pstrEventParam1, IntPtr pCallbackParam)
         {
             String str = Marshal.PtrToStringUni(pstrEventParam1);
             DirectIOEventArgs e = new DirectIOEventArgs(lEventParam1, plEventParam2, str);
-            this.appDIOEvent(this, e);
+            if (this.appDIOEvent != null)
+                this.appDIOEvent(this, e);
         }
 
         public override void UpdateStatistic(string name, object value)
