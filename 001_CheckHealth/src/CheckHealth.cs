@@ -53,7 +53,7 @@ namespace CheckHealth {
 					msg += e.Message;
 					MessageBox.Show(msg, GetClaimError(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					posCommon.Close();
-					Environment.Exit(0);
+					Environment.Exit(1);
 					}
 				}
 			try {
@@ -68,12 +68,14 @@ namespace CheckHealth {
 				msg += e.Message;
 				MessageBox.Show(msg, GetEnableError(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				posCommon.Close();
-				Environment.Exit(0);
+				Environment.Exit(1);
 				}
 			try {
 				posCommon.CheckHealth(HealthCheckLevel.Interactive);
 				}
 			catch {
+				posCommon.Close();
+				Environment.Exit(1);
 				}
 
 			posCommon.Close();
