@@ -14,7 +14,7 @@ namespace FiscalReceipt
         {
             Console.WriteLine("Setting [STAThread] ");
             new Program();
-            Environment.Exit(0);
+            Environment.Exit(Environment.ExitCode);
         }
 
         public Program()
@@ -345,6 +345,7 @@ namespace FiscalReceipt
                 {
                     Console.WriteLine(e.ToString());
                 }
+                Environment.ExitCode = 1;
             }
         }
 

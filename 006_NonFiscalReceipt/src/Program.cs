@@ -44,7 +44,7 @@ namespace NonFiscalReceipt
         {
             Console.WriteLine("Setting [STAThread] ");
             Program program = new Program();
-            Environment.Exit(0);
+            Environment.Exit(Environment.ExitCode);
         }
 
         public Program()
@@ -119,6 +119,13 @@ namespace NonFiscalReceipt
                 {
                     Console.WriteLine(exe.ToString());
                 }
+                Environment.ExitCode = 1;
+            }
+            finally
+            {
+                // Close also disables and releases the printer, so a failed run leaves no claim held.
+                if (posCommonFP != null && posCommonFP.State != ControlState.Closed)
+                    posCommonFP.Close();
             }
         }
 
