@@ -159,7 +159,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 CheckOpen();
                 int n = 0;
-                GetPropertyNumber(1501, out n, this.DLLHandler);
+                GetPropertyNumber(UposCashHiConst.PIDXCash_CapStatus, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -177,7 +177,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 CheckOpen();
                 int n = 0;
-                GetPropertyNumber(504, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapCompareFirmwareVersion, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -195,7 +195,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 CheckOpen();
                 int n = 0;
-                GetPropertyNumber(505, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapUpdateFirmware, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -213,7 +213,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 CheckOpen();
                 int n = 0;
-                GetPropertyNumber(1502, out n, this.DLLHandler);
+                GetPropertyNumber(UposCashHiConst.PIDXCash_CapStatusMultiDrawerDetect, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -231,7 +231,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 this.CheckOpenEnabled();
                 int n = 0;
-                GetPropertyNumber(1001, out n, this.DLLHandler);
+                GetPropertyNumber(UposCashHiConst.PIDXCash_DrawerOpened, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -280,7 +280,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 CheckOpen();
                 int n = 0;
-                GetPropertyNumber(501, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapPowerReporting, out n, this.DLLHandler);
                 switch (n)
                 {
                     case 2:
@@ -300,7 +300,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 this.CheckOpen();
                 int n = 0;
-                GetPropertyNumber(502, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapStatisticsReporting, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -318,7 +318,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 this.CheckOpen();
                 int n = 0;
-                GetPropertyNumber(503, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapUpdateStatistics, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -370,7 +370,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             get
             {
                 CheckOpen();
-                string result = GetPropertyStringImpl(1000001, "", this.DLLHandler);
+                string result = GetPropertyStringImpl(UposHiConst.PIDX_CheckHealthText, "", this.DLLHandler);
                 return result != null ? result : "";
             }
         }
@@ -395,7 +395,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 this.CheckOpen();
                 int n = 0;
-                GetPropertyNumber(1, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_Claimed, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -428,7 +428,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             get
             {
                 this.CheckOpen();
-                string n = this.GetPropertyStringImpl(1000002, "", this.DLLHandler);
+                string n = this.GetPropertyStringImpl(UposHiConst.PIDX_DeviceDescription, "", this.DLLHandler);
                 return n != null ? n : "";
             }
         }
@@ -438,7 +438,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 this.CheckOpen();
                 int n;
-                GetPropertyNumber(3, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_DeviceEnabled, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -460,7 +460,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                     {
                         n = 1;
                     }
-                    value2 = SetPropertyNumber(3, n, out rcex, this.DLLHandler);
+                    value2 = SetPropertyNumber(UposHiConst.PIDX_DeviceEnabled, n, out rcex, this.DLLHandler);
                     if (value2 != 0)
                     {
                         throw this.CreatePosControlException(value2, rcex);
@@ -480,7 +480,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
         {
             get
             {
-                string s = this.GetPropertyStringImpl(1000003, "", this.DLLHandler);
+                string s = this.GetPropertyStringImpl(UposHiConst.PIDX_DeviceName, "", this.DLLHandler);
                 return s != null ? s : "";
             }
         }
@@ -545,7 +545,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 this.CheckOpen();
                 int n = 0;
-                GetPropertyNumber(4, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_FreezeEvents, out n, this.DLLHandler);
                 if (n == 0)
                 {
                     return false;
@@ -567,7 +567,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                     {
                         n = 1;
                     }
-                    value2 = SetPropertyNumber(4, n, out rcex, this.DLLHandler);
+                    value2 = SetPropertyNumber(UposHiConst.PIDX_FreezeEvents, n, out rcex, this.DLLHandler);
                     if (value2 != 0)
                     {
                         throw this.CreatePosControlException(value2, rcex);
@@ -615,7 +615,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 CheckOpen();
                 int n = 0;
-                GetPropertyNumber(13, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_PowerNotify, out n, this.DLLHandler);
                 if (n == 1)
                 {
                     return Microsoft.PointOfService.PowerNotification.Enabled;
@@ -635,7 +635,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                     {
                         n = 1;
                     }
-                    value2 = SetPropertyNumber(13, n, out rcex, this.DLLHandler);
+                    value2 = SetPropertyNumber(UposHiConst.PIDX_PowerNotify, n, out rcex, this.DLLHandler);
                     if (value2 != 0)
                     {
                         throw this.CreatePosControlException(value2, rcex);
@@ -649,7 +649,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 CheckOpen();
                 int n = 0;
-                GetPropertyNumber(14, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_PowerState, out n, this.DLLHandler);
                 switch (n)
                 {
                     case 2002:
@@ -862,7 +862,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
         {
             get
             {
-                string n = this.GetPropertyStringImpl(1000004, "", this.DLLHandler);
+                string n = this.GetPropertyStringImpl(UposHiConst.PIDX_ServiceObjectDescription, "", this.DLLHandler);
                 return n != null ? n : "";
             }
         }
@@ -876,7 +876,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 }
                 this.CheckOpen();
                 int n = 0;
-                GetPropertyNumber(9, out n, this.DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_State, out n, this.DLLHandler);
                 Microsoft.PointOfService.ControlState result = Microsoft.PointOfService.ControlState.Idle;
                 switch (n)
                 {

@@ -202,7 +202,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intAsync = 0;
 
-                GetPropertyNumber(26001,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_AsyncMode,
                     out intAsync,
                     DLLHandler);
 
@@ -220,7 +220,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                     if (value == true) intAsync = 1;
 
-                    retval = SetPropertyNumber(26001, intAsync,
+                    retval = SetPropertyNumber(UposEJHiConst.PIDXEj_AsyncMode, intAsync,
                                         out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -239,7 +239,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(10,
+                GetPropertyNumber(UposHiConst.PIDX_AutoDisable,
                     out intValue,
                     DLLHandler);
 
@@ -257,7 +257,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                     if (value == true) intValue = 1;
 
-                    retval = SetPropertyNumber(10,
+                    retval = SetPropertyNumber(UposHiConst.PIDX_AutoDisable,
                                         intValue, out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -312,7 +312,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26501,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapAddMarker,
                     out intValue,
                     DLLHandler);
 
@@ -329,7 +329,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26502,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapErasableMedium,
                     out intValue,
                     DLLHandler);
 
@@ -346,7 +346,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(504,
+                GetPropertyNumber(UposHiConst.PIDX_CapCompareFirmwareVersion,
                     out intValue,
                     DLLHandler);
 
@@ -363,7 +363,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(505,
+                GetPropertyNumber(UposHiConst.PIDX_CapUpdateFirmware,
                     out intValue,
                     DLLHandler);
 
@@ -380,7 +380,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26503,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapInitializeMedium,
                     out intValue,
                     DLLHandler);
 
@@ -397,7 +397,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26504,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapMediumIsAvailable,
                     out intValue,
                     DLLHandler);
 
@@ -414,7 +414,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26505,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapPrintContent,
                     out intValue,
                     DLLHandler);
 
@@ -431,7 +431,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26506,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapPrintContentFile,
                     out intValue,
                     DLLHandler);
 
@@ -448,7 +448,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26507,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapRetrieveCurrentMarker,
                     out intValue,
                     DLLHandler);
 
@@ -465,7 +465,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26508,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapRetrieveMarker,
                     out intValue,
                     DLLHandler);
 
@@ -482,7 +482,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26509,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapRetrieveMarkerByDateTime,
                     out intValue,
                     DLLHandler);
 
@@ -499,7 +499,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26510,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapRetrieveMarkersDateTime,
                     out intValue,
                     DLLHandler);
 
@@ -516,7 +516,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intStation = 0;
 
-                GetPropertyNumber(26511,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapStation,
                     out intStation,
                     DLLHandler);
 
@@ -547,7 +547,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26512,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapStorageEnabled,
                     out intValue,
                     DLLHandler);
 
@@ -564,7 +564,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26513,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapSuspendPrintContent,
                     out intValue,
                     DLLHandler);
 
@@ -581,7 +581,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26514,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapSuspendQueryContent,
                     out intValue,
                     DLLHandler);
 
@@ -598,7 +598,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26515,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_CapWaterMark,
                     out intValue,
                     DLLHandler);
 
@@ -651,7 +651,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(12,
+                GetPropertyNumber(UposHiConst.PIDX_DataCount,
                     out intValue,
                     DLLHandler);
 
@@ -667,7 +667,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(2,
+                GetPropertyNumber(UposHiConst.PIDX_DataEventEnabled,
                     out intValue,
                     DLLHandler);
 
@@ -685,7 +685,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                     if (value == true) intValue = 1;
 
-                    retval = SetPropertyNumber(2,
+                    retval = SetPropertyNumber(UposHiConst.PIDX_DataEventEnabled,
                                         intValue, out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -722,7 +722,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26002,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_FlagWhenIdle,
                     out intValue,
                     DLLHandler);
 
@@ -740,7 +740,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                     if (value == true) intValue = 1;
 
-                    retval = SetPropertyNumber(26002,
+                    retval = SetPropertyNumber(UposEJHiConst.PIDXEj_FlagWhenIdle,
                                         intValue, out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -791,7 +791,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
             {
                 this.CheckOpenClaimEnabled();
 
-                String strValue = GetPropertyStringImpl(1026001,
+                String strValue = GetPropertyStringImpl(UposEJHiConst.PIDXEj_MediumID,
                         "",
                         DLLHandler);
 
@@ -809,7 +809,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26003,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_MediumIsAvailable,
                     out intValue,
                     DLLHandler);
 
@@ -842,7 +842,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(5,
+                GetPropertyNumber(UposHiConst.PIDX_OutputID,
                     out intValue,
                     DLLHandler);
 
@@ -1142,7 +1142,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int lStation = 0;
 
-                GetPropertyNumber(26004,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_Station,
                     out lStation,
                     DLLHandler);
 
@@ -1181,7 +1181,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                         lValue = 1;
                     }
 
-                    retval = SetPropertyNumber(26004,
+                    retval = SetPropertyNumber(UposEJHiConst.PIDXEj_Station,
                                         lValue, out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -1200,7 +1200,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26005,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_StorageEnabled,
                     out intValue,
                     DLLHandler);
 
@@ -1217,7 +1217,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                     if (value == true) intValue = 1;
 
-                    retval = SetPropertyNumber(26005,
+                    retval = SetPropertyNumber(UposEJHiConst.PIDXEj_StorageEnabled,
                                         intValue, out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -1272,7 +1272,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26006,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_Suspended,
                     out intValue,
                     DLLHandler);
 
@@ -1289,7 +1289,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(26007,
+                GetPropertyNumber(UposEJHiConst.PIDXEj_WaterMark,
                     out intValue,
                     DLLHandler);
 
@@ -1307,7 +1307,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                     if (value == true) intValue = 1;
 
-                    retval = SetPropertyNumber(26007,
+                    retval = SetPropertyNumber(UposEJHiConst.PIDXEj_WaterMark,
                                         intValue, out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -1327,7 +1327,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 int iValue = 0;
 
                 GetPropertyNumber(
-                    501,
+                    UposHiConst.PIDX_CapPowerReporting,
                     out iValue, this.DLLHandler);
 
                 switch (iValue)
@@ -1354,7 +1354,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 int iValue = 0;
 
                 GetPropertyNumber(
-                    502,
+                    UposHiConst.PIDX_CapStatisticsReporting,
                     out iValue, this.DLLHandler);
 
                 if (iValue == 0) return false;
@@ -1371,7 +1371,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 int iValue = 0;
 
                 GetPropertyNumber(
-                    503,
+                    UposHiConst.PIDX_CapUpdateStatistics,
                     out iValue, this.DLLHandler);
 
                 if (iValue == 0) return false;
@@ -1422,7 +1422,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
             {
                 CheckOpen();
 
-                String strValue = GetPropertyStringImpl(1000001,
+                String strValue = GetPropertyStringImpl(UposHiConst.PIDX_CheckHealthText,
                         "",
                         DLLHandler);
 
@@ -1459,7 +1459,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(1,
+                GetPropertyNumber(UposHiConst.PIDX_Claimed,
                     out intValue,
                     DLLHandler);
 
@@ -1494,7 +1494,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
         {
             get
             {
-                String strValue = GetPropertyStringImpl(1000002,
+                String strValue = GetPropertyStringImpl(UposHiConst.PIDX_DeviceDescription,
                         "",
                         DLLHandler);
 
@@ -1511,7 +1511,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(3,
+                GetPropertyNumber(UposHiConst.PIDX_DeviceEnabled,
                     out intValue,
                     DLLHandler);
 
@@ -1528,7 +1528,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                     if (value == true) intValue = 1;
 
-                    retval = SetPropertyNumber(3,
+                    retval = SetPropertyNumber(UposHiConst.PIDX_DeviceEnabled,
                                         intValue, out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -1547,7 +1547,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
         {
             get
             {
-                String strValue = GetPropertyStringImpl(1000003,
+                String strValue = GetPropertyStringImpl(UposHiConst.PIDX_DeviceName,
                         "",
                         DLLHandler);
 
@@ -1632,7 +1632,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(4,
+                GetPropertyNumber(UposHiConst.PIDX_FreezeEvents,
                     out intValue,
                     DLLHandler);
 
@@ -1649,7 +1649,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                     if (value == true) intValue = 1;
 
-                    retval = SetPropertyNumber(4,
+                    retval = SetPropertyNumber(UposHiConst.PIDX_FreezeEvents,
                                         intValue, out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -1726,7 +1726,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(13,
+                GetPropertyNumber(UposHiConst.PIDX_PowerNotify,
                     out intValue,
                     DLLHandler);
 
@@ -1743,7 +1743,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                     if (value == PowerNotification.Enabled) intValue = 1;
 
-                    retval = SetPropertyNumber(13,
+                    retval = SetPropertyNumber(UposHiConst.PIDX_PowerNotify,
                                         intValue, out lRCEX, DLLHandler);
 
                     if (retval != (int)ErrorCode.Success)
@@ -1763,7 +1763,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int iValue = 0;
 
-                GetPropertyNumber(14,
+                GetPropertyNumber(UposHiConst.PIDX_PowerState,
                     out iValue,
                     DLLHandler);
 
@@ -2051,7 +2051,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
         {
             get
             {
-                String strValue = GetPropertyStringImpl(1000004,
+                String strValue = GetPropertyStringImpl(UposHiConst.PIDX_ServiceObjectDescription,
                         "",
                         DLLHandler);
 
@@ -2070,7 +2070,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 int intValue = 0;
 
-                GetPropertyNumber(9,
+                GetPropertyNumber(UposHiConst.PIDX_State,
                     out intValue,
                     DLLHandler);
 

@@ -141,7 +141,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 CheckCapability(CapBlinkRate);
                 int lValue = 0;
-                GetPropertyNumber(5018, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_BlinkRate, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -149,7 +149,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5018, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_BlinkRate, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -164,7 +164,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5513, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapBitmap, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -175,7 +175,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(504, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapCompareFirmwareVersion, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -186,7 +186,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(505, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapUpdateFirmware, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -198,7 +198,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int v = 0;
                 DisplayBlink d = DisplayBlink.None;
-                GetPropertyNumber(5501, out v, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapBlink, out v, DLLHandler);
                 switch (v)
                 {
                     case 1: d = DisplayBlink.All; break;
@@ -216,7 +216,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5508, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapBlinkRate, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -226,7 +226,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5502, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapBrightness, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -237,7 +237,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int v = 0;
                 CharacterSetCapability d = new CharacterSetCapability();
-                GetPropertyNumber(5503, out v, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapCharacterSet, out v, DLLHandler);
                 switch (v)
                 {
                     case 1: d = CharacterSetCapability.Alpha; break;
@@ -258,7 +258,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int v = 0;
                 DisplayCursors d = DisplayCursors.None;
-                GetPropertyNumber(5509, out v, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapCursorType, out v, DLLHandler);
                 switch (v)
                 {
                     case 64:    d = DisplayCursors.Blink;       break;
@@ -280,7 +280,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5510, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapCustomGlyph, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -290,7 +290,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5504, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapDescriptors, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -300,7 +300,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5505, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapHMarquee, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -310,7 +310,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5506, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapICharWait, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -320,7 +320,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5514, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapMapCharacterSet, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -331,7 +331,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int v = 0;
                 DisplayReadBack d = DisplayReadBack.None;
-                GetPropertyNumber(5511, out v, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapReadBack, out v, DLLHandler);
                 switch (v)
                 {
                     case 1:     d = DisplayReadBack.Character;  break;
@@ -348,7 +348,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int v = 0;
                 DisplayReverse d = DisplayReverse.None;
-                GetPropertyNumber(5512, out v, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapReverse, out v, DLLHandler);
                 switch (v)
                 {
                     case 1:     d = DisplayReverse.All;     break;
@@ -366,7 +366,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5515, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapScreenMode, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -376,7 +376,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5507, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapVMarquee, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -386,7 +386,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpenClaimEnabled();
                 int lValue = 0;
-                GetPropertyNumber(5001, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CharacterSet, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -394,7 +394,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5001, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CharacterSet, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -408,7 +408,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             get
             {
                 CheckOpen();
-                string lValue = GetPropertyStringImpl(1005001, "", DLLHandler);
+                string lValue = GetPropertyStringImpl(UposLineDisplayHiConst.PIDXDisp_CharacterSetList, "", DLLHandler);
                 if (lValue != null)
                 {
                     string[] values = lValue.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -461,7 +461,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5002, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_Columns, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -485,7 +485,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5003, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CurrentWindow, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -493,7 +493,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5003, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CurrentWindow, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -508,7 +508,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5004, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CursorColumn, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -516,7 +516,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5004, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CursorColumn, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -531,7 +531,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5005, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CursorRow, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -539,7 +539,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5005, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CursorRow, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -554,7 +554,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5019, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CursorType, out lValue, DLLHandler);
                 DisplayCursors lCursor = DisplayCursors.None;
                 switch (lValue)
                 {
@@ -588,7 +588,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         case DisplayCursors.None: CursorType = 0; break;
                         default: CursorType = 0; break;
                     }
-                    int lRC = SetPropertyNumber(5019, CursorType, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CursorType, CursorType, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -602,7 +602,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5006, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CursorUpdate, out lValue, DLLHandler);
                 return (lValue != 0);
             }
             set
@@ -615,7 +615,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     {
                         iValue = 1;
                     }
-                    int lRC = SetPropertyNumber(5006, iValue, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CursorUpdate, iValue, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -628,7 +628,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             get
             {
                 CheckOpen();
-                string lValue = GetPropertyStringImpl(1005002, "", DLLHandler);
+                string lValue = GetPropertyStringImpl(UposLineDisplayHiConst.PIDXDisp_CustomGlyphList, "", DLLHandler);
                 if (lValue != null)
                 {
                     string[] Multirange = lValue.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -710,7 +710,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpenClaimEnabled();
                 int lValue = 0;
-                GetPropertyNumber(5007, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_DeviceBrightness, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -718,7 +718,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5007, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_DeviceBrightness, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -733,7 +733,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5008, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_DeviceColumns, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -743,7 +743,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5009, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_DeviceDescriptors, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -753,7 +753,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5010, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_DeviceRows, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -763,7 +763,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5011, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_DeviceWindows, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -919,7 +919,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5020, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_GlyphHeight, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -930,7 +930,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5021, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_GlyphWidth, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -940,7 +940,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5012, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_InterCharacterWait, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -948,7 +948,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5012, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_InterCharacterWait, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -962,7 +962,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5022, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MapCharacterSet, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
             set
@@ -975,7 +975,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     {
                         iValue = 1;
                     }
-                    int lRC = SetPropertyNumber(5022, iValue, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MapCharacterSet, iValue, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -990,7 +990,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5017, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeFormat, out lValue, DLLHandler);
                 DisplayMarqueeFormat lFormat = DisplayMarqueeFormat.Place;
                 switch (lValue)
                 {
@@ -1012,7 +1012,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         case DisplayMarqueeFormat.Walk: lMarqueeFormat = 0; break;
                         default: lMarqueeFormat = 1; break;
                     }
-                    int lRC = SetPropertyNumber(5017, lMarqueeFormat, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeFormat, lMarqueeFormat, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -1026,7 +1026,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5013, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeRepeatWait, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -1034,7 +1034,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5013, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeRepeatWait, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -1048,7 +1048,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5014, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeType, out lValue, DLLHandler);
                 DisplayMarqueeType lType = DisplayMarqueeType.None;
                 switch (lValue)
                 {
@@ -1079,7 +1079,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         case DisplayMarqueeType.Up: lMarqueeType = 1; break;
                         default: lMarqueeType = 0; break;
                     }
-                    int lRC = SetPropertyNumber(5014, lMarqueeType, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeType, lMarqueeType, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -1093,7 +1093,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5015, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeUnitWait, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -1101,7 +1101,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5015, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeUnitWait, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -1115,7 +1115,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5023, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MaximumX, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -1125,7 +1125,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5024, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MaximumY, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -1163,7 +1163,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(5016, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_Rows, out lValue, DLLHandler);
                 return lValue;
             }
         }
@@ -1173,7 +1173,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpenClaim();
                 int lValue = 0;
-                GetPropertyNumber(5025, out lValue, DLLHandler);
+                GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_ScreenMode, out lValue, DLLHandler);
                 return lValue;
             }
             set
@@ -1181,7 +1181,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 lock (this)
                 {
                     int lRCEX = 0;
-                    int lRC = SetPropertyNumber(5025, value, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_ScreenMode, value, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -1195,7 +1195,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             get
             {
                 CheckOpen();
-                string value = (string)GetPropertyStringImpl(1005003, "", DLLHandler);
+                string value = (string)GetPropertyStringImpl(UposLineDisplayHiConst.PIDXDisp_ScreenModeList, "", DLLHandler);
                 string[] values = value.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                 if (value != "")
                 {
@@ -1288,7 +1288,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(501, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapPowerReporting, out lValue, DLLHandler);
                 switch (lValue)
                 {
                     case UposConst.UPOS_PR_ADVANCED:
@@ -1309,7 +1309,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(502, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapStatisticsReporting, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -1319,7 +1319,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(503, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_CapUpdateStatistics, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -1352,7 +1352,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             get
             {
                 CheckOpen();
-                string lValue = GetPropertyStringImpl(1000001, "", DLLHandler);
+                string lValue = GetPropertyStringImpl(UposHiConst.PIDX_CheckHealthText, "", DLLHandler);
                 if (lValue != null)
                 {
                     return lValue;
@@ -1382,7 +1382,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(1, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_Claimed, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
         }
@@ -1407,7 +1407,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
         {
             get
             {
-                string lValue = GetPropertyStringImpl(1000002, "", DLLHandler);
+                string lValue = GetPropertyStringImpl(UposHiConst.PIDX_DeviceDescription, "", DLLHandler);
                 if (lValue != null)
                 {
                     return lValue;
@@ -1422,7 +1422,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(3, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_DeviceEnabled, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
             set
@@ -1435,7 +1435,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     {
                         iValue = 1;
                     }
-                    int lRC = SetPropertyNumber(3, iValue, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposHiConst.PIDX_DeviceEnabled, iValue, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -1452,7 +1452,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
         {
             get
             {
-                string lValue = GetPropertyStringImpl(1000003, "", DLLHandler);
+                string lValue = GetPropertyStringImpl(UposHiConst.PIDX_DeviceName, "", DLLHandler);
                 if (lValue != null)
                 {
                     return lValue;
@@ -1467,7 +1467,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(4, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_FreezeEvents, out lValue, DLLHandler);
                 return (lValue == 0) ? false : true;
             }
             set
@@ -1480,7 +1480,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     {
                         iValue = 1;
                     }
-                    int lRC = SetPropertyNumber(4, iValue, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposHiConst.PIDX_FreezeEvents, iValue, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -1527,7 +1527,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(13, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_PowerNotify, out lValue, DLLHandler);
                 if (lValue == 1)
                 {
                     return PowerNotification.Enabled;
@@ -1544,7 +1544,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     {
                         iValue = 1;
                     }
-                    int lRC = SetPropertyNumber(13, iValue, out lRCEX, DLLHandler);
+                    int lRC = SetPropertyNumber(UposHiConst.PIDX_PowerNotify, iValue, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
                     {
                         throw CreatePosControlException(lRC, lRCEX);
@@ -1559,7 +1559,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(14, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_PowerState, out lValue, DLLHandler);
                 switch (lValue)
                 {
                     case UposConst.UPOS_PS_OFF:
@@ -1780,7 +1780,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
         {
             get
             {
-                string lValue = GetPropertyStringImpl(1000004, "", DLLHandler);
+                string lValue = GetPropertyStringImpl(UposHiConst.PIDX_ServiceObjectDescription, "", DLLHandler);
                 if (lValue != null)
                 {
                     return lValue;
@@ -1799,7 +1799,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 }
                 CheckOpen();
                 int lValue = 0;
-                GetPropertyNumber(9, out lValue, DLLHandler);
+                GetPropertyNumber(UposHiConst.PIDX_State, out lValue, DLLHandler);
                 switch (lValue)
                 {
                     case UposConst.UPOS_S_BUSY:
