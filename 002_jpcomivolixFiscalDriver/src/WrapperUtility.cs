@@ -6,57 +6,57 @@ namespace jp.co.mivolix.FiscalDriver
     class WrapperUtility
     {
         /// <summary>
-        /// Converts the error code of FiscalDriver and to the corresponding error code of Posforwindows.
+        /// Converts the error code of FiscalDriver to the corresponding error code of POS for .NET.
         /// </summary>
         /// <param name="lRC">Error code of the object of FiscalDriver.</param>
-        /// <returns>Corresponding error code of Posforwindows.</returns>
+        /// <returns>Corresponding error code of POS for .NET.</returns>
         public static ErrorCode ConvertErrorCode(int lRC)
         {
             switch (lRC)
             {
-                case 113:
+                case UposConst.UPOS_E_BUSY:
                     return ErrorCode.Busy;
 
-                case 102:
+                case UposConst.UPOS_E_CLAIMED:
                     return ErrorCode.Claimed;
 
-                case 101:
+                case UposConst.UPOS_E_CLOSED:
                     return ErrorCode.Closed;
 
-                case 115:
+                case UposConst.UPOS_E_DEPRECATED:
                     return ErrorCode.Deprecated;
 
-                case 105:
+                case UposConst.UPOS_E_DISABLED:
                     return ErrorCode.Disabled;
 
-                case 110:
+                case UposConst.UPOS_E_EXISTS:
                     return ErrorCode.Exists;
 
-                case 114:
+                case UposConst.UPOS_E_EXTENDED:
                     return ErrorCode.Extended;
 
-                case 111:
+                case UposConst.UPOS_E_FAILURE:
                     return ErrorCode.Failure;
 
-                case 106:
+                case UposConst.UPOS_E_ILLEGAL:
                     return ErrorCode.Illegal;
 
-                case 109:
+                case UposConst.UPOS_E_NOEXIST:
                     return ErrorCode.NoExist;
 
-                case 107:
+                case UposConst.UPOS_E_NOHARDWARE:
                     return ErrorCode.NoHardware;
 
-                case 104:
+                case UposConst.UPOS_E_NOSERVICE:
                     return ErrorCode.NoService;
 
-                case 103:
+                case UposConst.UPOS_E_NOTCLAIMED:
                     return ErrorCode.NotClaimed;
 
-                case 108:
+                case UposConst.UPOS_E_OFFLINE:
                     return ErrorCode.Offline;
 
-                case 112:
+                case UposConst.UPOS_E_TIMEOUT:
                     return ErrorCode.Timeout;
 
                 default:
@@ -66,59 +66,59 @@ namespace jp.co.mivolix.FiscalDriver
         }
 
         /// <summary>
-        /// Convert the error code of Fiscal Driver and to corresponding error code of PosForWindows.
+        /// Convert the error code of Fiscal Driver to the corresponding error code of POS for .NET.
         /// </summary>
         /// <param name="lRC">Error code of Fiscal Driver object.</param>
-        /// <returns>Equivalent error code of PosForWindows.</returns>
+        /// <returns>Equivalent error code of POS for .NET.</returns>
         public static ErrorCode ConvertErrorCode(Int64 lRC)
         {
-            if (101 <= lRC && lRC <= 115)
+            if (UposConst.UPOS_E_CLOSED <= lRC && lRC <= UposConst.UPOS_E_DEPRECATED)
             {
                 switch(lRC)
                 {
-                    case 113:
+                    case UposConst.UPOS_E_BUSY:
                         return ErrorCode.Busy;
 
-                    case 102:
+                    case UposConst.UPOS_E_CLAIMED:
                         return ErrorCode.Claimed;
 
-                    case 101:
+                    case UposConst.UPOS_E_CLOSED:
                         return ErrorCode.Closed;
 
-                    case 115:
+                    case UposConst.UPOS_E_DEPRECATED:
                         return ErrorCode.Deprecated;
 
-                    case 105:
+                    case UposConst.UPOS_E_DISABLED:
                         return ErrorCode.Disabled;
 
-                    case 110:
+                    case UposConst.UPOS_E_EXISTS:
                         return ErrorCode.Exists;
 
-                    case 114:
+                    case UposConst.UPOS_E_EXTENDED:
                         return ErrorCode.Extended;
 
-                    case 111:
+                    case UposConst.UPOS_E_FAILURE:
                         return ErrorCode.Failure;
 
-                    case 106:
+                    case UposConst.UPOS_E_ILLEGAL:
                         return ErrorCode.Illegal;
 
-                    case 109:
+                    case UposConst.UPOS_E_NOEXIST:
                         return ErrorCode.NoExist;
 
-                    case 107:
+                    case UposConst.UPOS_E_NOHARDWARE:
                         return ErrorCode.NoHardware;
 
-                    case 104:
+                    case UposConst.UPOS_E_NOSERVICE:
                         return ErrorCode.NoService;
 
-                    case 103:
+                    case UposConst.UPOS_E_NOTCLAIMED:
                         return ErrorCode.NotClaimed;
 
-                    case 108:
+                    case UposConst.UPOS_E_OFFLINE:
                         return ErrorCode.Offline;
 
-                    case 112:
+                    case UposConst.UPOS_E_TIMEOUT:
                         return ErrorCode.Timeout;
                 }
             }
