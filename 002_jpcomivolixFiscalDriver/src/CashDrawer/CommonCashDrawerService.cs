@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace jp.co.mivolix.FiscalDriver.CashDrawer
 {
-    [Microsoft.PointOfService.ServiceObject(Microsoft.PointOfService.DeviceType.CashDrawer, "MIVOLIX CashDrawer", "MIVOLIX FiscalDriver For CashDrawer", 112, 30)]
+    [Microsoft.PointOfService.ServiceObject(Microsoft.PointOfService.DeviceType.CashDrawer, "MIVOLIX CashDrawer", "MIVOLIX FiscalDriver For CashDrawer", WrapperConst.MAJOR_VERSION, WrapperConst.MINOR_VERSION)]
     public class CommonCashDrawerService : Microsoft.PointOfService.CashDrawer
     {
         public CommonCashDrawerService()
@@ -283,11 +283,11 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 GetPropertyNumber(UposHiConst.PIDX_CapPowerReporting, out n, this.DLLHandler);
                 switch (n)
                 {
-                    case 2:
+                    case UposConst.UPOS_PR_ADVANCED:
                         return Microsoft.PointOfService.PowerReporting.Advanced;
-                    case 1:
+                    case UposConst.UPOS_PR_STANDARD:
                         return Microsoft.PointOfService.PowerReporting.Simple;
-                    case 0:
+                    case UposConst.UPOS_PR_NONE:
                         return Microsoft.PointOfService.PowerReporting.None;
                     default:
                         return Microsoft.PointOfService.PowerReporting.None;
@@ -338,22 +338,22 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 this.CheckOpen();
                 int n;
-                int lLevel = 1;
+                int lLevel = UposConst.UPOS_CH_INTERNAL;
                 int rcex = 0;
                 string result;
                 switch (level)
                 {
                     case Microsoft.PointOfService.HealthCheckLevel.Internal:
-                        lLevel = 1;
+                        lLevel = UposConst.UPOS_CH_INTERNAL;
                         break;
                     case Microsoft.PointOfService.HealthCheckLevel.External:
-                        lLevel = 2;
+                        lLevel = UposConst.UPOS_CH_EXTERNAL;
                         break;
                     case Microsoft.PointOfService.HealthCheckLevel.Interactive:
-                        lLevel = 3;
+                        lLevel = UposConst.UPOS_CH_INTERACTIVE;
                         break;
                     default:
-                        lLevel = 1;
+                        lLevel = UposConst.UPOS_CH_INTERNAL;
                         break;
                 }
                 n = CheckHealth(lLevel, out rcex, this.DLLHandler);
@@ -498,7 +498,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                     string ptr = (String)obj;
                     ptrMem = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(ptr);
                     ptrReply = ptrMem;
-                    n = DirectIO(command, ref data, 2, ref ptrReply, ptr.Length, out rcex, this.DLLHandler);
+                    n = DirectIO(command, ref data, UposConst.DIO_OBJ_TYPE_STRING, ref ptrReply, ptr.Length, out rcex, this.DLLHandler);
                 }
                 else if (obj is byte[])
                 {
@@ -516,7 +516,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                     }
 
                     ptrReply = ptrMem;
-                    n = DirectIO(command, ref data, 1, ref ptrReply, ptr.Length, out rcex, this.DLLHandler);
+                    n = DirectIO(command, ref data, UposConst.DIO_OBJ_TYPE_BYTE, ref ptrReply, ptr.Length, out rcex, this.DLLHandler);
                 }
                 else
                 {
@@ -598,8 +598,8 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
 
                     this.StatusUpdateFuncPointer = new StatusUpdateEventCallback(inner_StatusUpdateEvent);
                     this.DirectioFuncPointer = new DirectIOEventCallback(inner_DirectIOEvent);
-                    RegisterStatusUpdateEventCallback(this.StatusUpdateFuncPointer, (IntPtr)DLLHandler);
-                    RegisterDirectIOEventCallback(this.DirectioFuncPointer, (IntPtr)DLLHandler);
+                    RegisterStatusUpdateEventCallback(this.StatusUpdateFuncPointer, DLLHandler);
+                    RegisterDirectIOEventCallback(this.DirectioFuncPointer, DLLHandler);
 
                     this.bOpened = true;
                 }
@@ -616,7 +616,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 CheckOpen();
                 int n = 0;
                 GetPropertyNumber(UposHiConst.PIDX_PowerNotify, out n, this.DLLHandler);
-                if (n == 1)
+                if (n == UposConst.UPOS_PN_ENABLED)
                 {
                     return Microsoft.PointOfService.PowerNotification.Enabled;
                 }
@@ -630,10 +630,10 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                     int value2 = 0;
                     int rcex;
                     rcex = 0;
-                    n = 0;
+                    n = UposConst.UPOS_PN_DISABLED;
                     if (value == Microsoft.PointOfService.PowerNotification.Enabled)
                     {
-                        n = 1;
+                        n = UposConst.UPOS_PN_ENABLED;
                     }
                     value2 = SetPropertyNumber(UposHiConst.PIDX_PowerNotify, n, out rcex, this.DLLHandler);
                     if (value2 != 0)
@@ -652,15 +652,15 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 GetPropertyNumber(UposHiConst.PIDX_PowerState, out n, this.DLLHandler);
                 switch (n)
                 {
-                    case 2002:
+                    case UposConst.UPOS_PS_OFF:
                         return Microsoft.PointOfService.PowerState.Off;
-                    case 2003:
+                    case UposConst.UPOS_PS_OFFLINE:
                         return Microsoft.PointOfService.PowerState.Offline;
-                    case 2004:
+                    case UposConst.UPOS_PS_OFF_OFFLINE:
                         return Microsoft.PointOfService.PowerState.OffOffline;
-                    case 2001:
+                    case UposConst.UPOS_PS_ONLINE:
                         return Microsoft.PointOfService.PowerState.Online;
-                    case 2000:
+                    case UposConst.UPOS_PS_UNKNOWN:
                         return Microsoft.PointOfService.PowerState.Unknown;
                     default:
                         return Microsoft.PointOfService.PowerState.Unknown;
@@ -727,15 +727,15 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 string temp = "";
                 if (statistics == Microsoft.PointOfService.StatisticCategories.All)
                 {
-                    temp = "";
+                    temp = UposStatConst.UPOS_STAT_All;
                 }
                 else if (statistics == Microsoft.PointOfService.StatisticCategories.Manufacturer)
                 {
-                    temp = "M_";
+                    temp = UposStatConst.UPOS_STAT_Manufacturer;
                 }
                 else
                 {
-                    temp = "U_";
+                    temp = UposStatConst.UPOS_STAT_Upos;
                 }
                 int rcex = 0;
                 int n = ResetStatistics(temp, out rcex, this.DLLHandler);
@@ -751,7 +751,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 this.CheckOpen();
                 int rcex = 0;
-                int n = ResetStatistics("", out rcex, this.DLLHandler);
+                int n = ResetStatistics(UposStatConst.UPOS_STAT_All, out rcex, this.DLLHandler);
                 if (n != 0)
                 {
                     throw this.CreatePosControlException(n, rcex);
@@ -816,15 +816,15 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 string temp = "";
                 if (statistics == Microsoft.PointOfService.StatisticCategories.All)
                 {
-                    temp = "";
+                    temp = UposStatConst.UPOS_STAT_All;
                 }
                 else if (statistics == Microsoft.PointOfService.StatisticCategories.Manufacturer)
                 {
-                    temp = "M_";
+                    temp = UposStatConst.UPOS_STAT_Manufacturer;
                 }
                 else
                 {
-                    temp = "U_";
+                    temp = UposStatConst.UPOS_STAT_Upos;
                 }
                 int rcex = 0;
                 string result = "";
@@ -848,7 +848,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 int rcex = 0;
                 string result = "";
                 System.IntPtr buf = new System.IntPtr();
-                int n = RetrieveStatistics("", ref buf, out rcex, this.DLLHandler);
+                int n = RetrieveStatistics(UposStatConst.UPOS_STAT_All, ref buf, out rcex, this.DLLHandler);
                 if (n != 0)
                 {
                     throw this.CreatePosControlException(n, rcex);
@@ -880,16 +880,16 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 Microsoft.PointOfService.ControlState result = Microsoft.PointOfService.ControlState.Idle;
                 switch (n)
                 {
-                    case 3:
+                    case UposConst.UPOS_S_BUSY:
                         result = Microsoft.PointOfService.ControlState.Busy;
                         break;
-                    case 1:
+                    case UposConst.UPOS_S_CLOSED:
                         result = Microsoft.PointOfService.ControlState.Closed;
                         break;
-                    case 4:
+                    case UposConst.UPOS_S_ERROR:
                         result = Microsoft.PointOfService.ControlState.Error;
                         break;
-                    case 2:
+                    case UposConst.UPOS_S_IDLE:
                         result = Microsoft.PointOfService.ControlState.Idle;
                         break;
                     default:
@@ -992,15 +992,15 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 if (statistics == Microsoft.PointOfService.StatisticCategories.All)
                 {
-                    sb.Append("");
+                    sb.Append(UposStatConst.UPOS_STAT_All);
                 }
                 else if (statistics == Microsoft.PointOfService.StatisticCategories.Manufacturer)
                 {
-                    sb.Append("M_");
+                    sb.Append(UposStatConst.UPOS_STAT_Manufacturer);
                 }
                 else
                 {
-                    sb.Append("U_");
+                    sb.Append(UposStatConst.UPOS_STAT_Upos);
                 }
                 sb.Append("=");
                 sb.Append(value.ToString());

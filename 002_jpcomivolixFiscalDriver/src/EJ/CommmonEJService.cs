@@ -7,7 +7,7 @@ using Microsoft.PointOfService;
 namespace jp.co.mivolix.FiscalDriver.EJ
 {
     //------------------------------------------------------
-    [ServiceObject(Microsoft.PointOfService.DeviceType.ElectronicJournal, "MIVOLIX ElectronicJournal", "MIVOLIX FiscalDriver For ElectronicJournal", 112, 30)]
+    [ServiceObject(Microsoft.PointOfService.DeviceType.ElectronicJournal, "MIVOLIX ElectronicJournal", "MIVOLIX FiscalDriver For ElectronicJournal", WrapperConst.MAJOR_VERSION, WrapperConst.MINOR_VERSION)]
     public class CommmonEJService : Microsoft.PointOfService.ElectronicJournal
     {
 
@@ -957,19 +957,19 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 switch (markerType)
                 {
                     case MarkerType.Document:
-                        lMarkerType = 3;
+                        lMarkerType = UposEJConst.EJ_MT_DOCUMENT;
                         break;
                     case MarkerType.Head:
-                        lMarkerType = 4;
+                        lMarkerType = UposEJConst.EJ_MT_HEAD;
                         break;
                     case MarkerType.SessionBegin:
-                        lMarkerType = 1;
+                        lMarkerType = UposEJConst.EJ_MT_SESSION_BEG;
                         break;
                     case MarkerType.SessionEnd:
-                        lMarkerType = 2;
+                        lMarkerType = UposEJConst.EJ_MT_SESSION_END;
                         break;
                     case MarkerType.Tail:
-                        lMarkerType = 5;
+                        lMarkerType = UposEJConst.EJ_MT_TAIL;
                         break;
                     default:
                         lMarkerType = 0;
@@ -1011,19 +1011,19 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 switch (markerType)
                 {
                     case MarkerType.Document:
-                        lMarkerType = 3;
+                        lMarkerType = UposEJConst.EJ_MT_DOCUMENT;
                         break;
                     case MarkerType.Head:
-                        lMarkerType = 4;
+                        lMarkerType = UposEJConst.EJ_MT_HEAD;
                         break;
                     case MarkerType.SessionBegin:
-                        lMarkerType = 1;
+                        lMarkerType = UposEJConst.EJ_MT_SESSION_BEG;
                         break;
                     case MarkerType.SessionEnd:
-                        lMarkerType = 2;
+                        lMarkerType = UposEJConst.EJ_MT_SESSION_END;
                         break;
                     case MarkerType.Tail:
-                        lMarkerType = 5;
+                        lMarkerType = UposEJConst.EJ_MT_TAIL;
                         break;
                     default:
                         lMarkerType = 0;
@@ -1066,19 +1066,19 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 switch (markerType)
                 {
                     case MarkerType.Document:
-                        lMarkerType = 3;
+                        lMarkerType = UposEJConst.EJ_MT_DOCUMENT;
                         break;
                     case MarkerType.Head:
-                        lMarkerType = 4;
+                        lMarkerType = UposEJConst.EJ_MT_HEAD;
                         break;
                     case MarkerType.SessionBegin:
-                        lMarkerType = 1;
+                        lMarkerType = UposEJConst.EJ_MT_SESSION_BEG;
                         break;
                     case MarkerType.SessionEnd:
-                        lMarkerType = 2;
+                        lMarkerType = UposEJConst.EJ_MT_SESSION_END;
                         break;
                     case MarkerType.Tail:
-                        lMarkerType = 5;
+                        lMarkerType = UposEJConst.EJ_MT_TAIL;
                         break;
                     default:
                         lMarkerType = 0;
@@ -1332,13 +1332,13 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 switch (iValue)
                 {
-                    case 2:
+                    case UposConst.UPOS_PR_ADVANCED:
                         return PowerReporting.Advanced;
 
-                    case 1:
+                    case UposConst.UPOS_PR_STANDARD:
                         return PowerReporting.Standard;
 
-                    case 0:
+                    case UposConst.UPOS_PR_NONE:
                     default:
                         return PowerReporting.None;
                 }
@@ -1389,15 +1389,15 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 int lRCEX;
                 String strRetVal = "";
 
-                intLevel = 1;
+                intLevel = UposConst.UPOS_CH_INTERNAL;
 
                 switch (level)
                 {
-                    case HealthCheckLevel.Internal: intLevel = 1; break;
-                    case HealthCheckLevel.External: intLevel = 2; break;
-                    case HealthCheckLevel.Interactive: intLevel = 3; break;
+                    case HealthCheckLevel.Internal: intLevel = UposConst.UPOS_CH_INTERNAL; break;
+                    case HealthCheckLevel.External: intLevel = UposConst.UPOS_CH_EXTERNAL; break;
+                    case HealthCheckLevel.Interactive: intLevel = UposConst.UPOS_CH_INTERACTIVE; break;
                     default:
-                        intLevel = 1;
+                        intLevel = UposConst.UPOS_CH_INTERNAL;
                         break;
                 }
 
@@ -1577,7 +1577,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                     IntPtr pPlrpstrString = Marshal.StringToHGlobalUni(pstrTemp);
 
                     pInput = pReply = pPlrpstrString;
-                    retval = DirectIO(command, ref data, 2, ref pReply, pstrTemp.Length, out lRCEX, DLLHandler);
+                    retval = DirectIO(command, ref data, UposConst.DIO_OBJ_TYPE_STRING, ref pReply, pstrTemp.Length, out lRCEX, DLLHandler);
                 }
                 else if (obj is byte[])
                 {
@@ -1596,7 +1596,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                     }
                     pInput = pReply = pPlrpbinBuffer;
                     retval = DirectIO(command, ref data,
-                         1, ref pReply, pbinTemp.Length, out lRCEX, DLLHandler);
+                         UposConst.DIO_OBJ_TYPE_BYTE, ref pReply, pbinTemp.Length, out lRCEX, DLLHandler);
                 }
                 else
                     throw new PosControlException("The 3rd parameter is illegal.",
@@ -1730,7 +1730,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                     out intValue,
                     DLLHandler);
 
-                if (intValue == 1) return PowerNotification.Enabled;
+                if (intValue == UposConst.UPOS_PN_ENABLED) return PowerNotification.Enabled;
                 else return PowerNotification.Disabled;
             }
             set
@@ -1739,9 +1739,9 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 {
                     int intValue, retval, lRCEX;
 
-                    intValue = 0; lRCEX = 0;
+                    intValue = UposConst.UPOS_PN_DISABLED; lRCEX = 0;
 
-                    if (value == PowerNotification.Enabled) intValue = 1;
+                    if (value == PowerNotification.Enabled) intValue = UposConst.UPOS_PN_ENABLED;
 
                     retval = SetPropertyNumber(UposHiConst.PIDX_PowerNotify,
                                         intValue, out lRCEX, DLLHandler);
@@ -1769,19 +1769,19 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 switch (iValue)
                 {
-                    case 2002:
+                    case UposConst.UPOS_PS_OFF:
                         return PowerState.Off;
 
-                    case 2003:
+                    case UposConst.UPOS_PS_OFFLINE:
                         return PowerState.Offline;
 
-                    case 2004:
+                    case UposConst.UPOS_PS_OFF_OFFLINE:
                         return PowerState.OffOffline;
 
-                    case 2001:
+                    case UposConst.UPOS_PS_ONLINE:
                         return PowerState.Online;
 
-                    case 2000:
+                    case UposConst.UPOS_PS_UNKNOWN:
                     default:
                         return PowerState.Unknown;
                 }
@@ -1866,11 +1866,11 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 strStatCategories = "";
 
                 if (statistics == StatisticCategories.All)
-                    strStatCategories = "";
+                    strStatCategories = UposStatConst.UPOS_STAT_All;
                 else if (statistics == StatisticCategories.Manufacturer)
-                    strStatCategories = "M_";
+                    strStatCategories = UposStatConst.UPOS_STAT_Manufacturer;
                 else
-                    strStatCategories = "U_";
+                    strStatCategories = UposStatConst.UPOS_STAT_Upos;
 
                 lRCEX = 0;
 
@@ -1893,7 +1893,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 lRCEX = 0;
 
-                retval = ResetStatistics("", out lRCEX, DLLHandler);
+                retval = ResetStatistics(UposStatConst.UPOS_STAT_All, out lRCEX, DLLHandler);
 
                 if (retval != (int)ErrorCode.Success)
                 {
@@ -1993,11 +1993,11 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 pPlrpstrBuffer = new IntPtr();
 
                 if (statistics == StatisticCategories.All)
-                    strStatCategories = "";
+                    strStatCategories = UposStatConst.UPOS_STAT_All;
                 else if (statistics == StatisticCategories.Manufacturer)
-                    strStatCategories = "M_";
+                    strStatCategories = UposStatConst.UPOS_STAT_Manufacturer;
                 else
-                    strStatCategories = "U_";
+                    strStatCategories = UposStatConst.UPOS_STAT_Upos;
 
                 lRCEX = 0;
                 String strRetVal = "";
@@ -2033,7 +2033,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 lRCEX = 0;
 
-                retval = RetrieveStatistics("", ref pPlrpstrBuffer, out lRCEX, DLLHandler);
+                retval = RetrieveStatistics(UposStatConst.UPOS_STAT_All, ref pPlrpstrBuffer, out lRCEX, DLLHandler);
 
                 if (retval != (int)ErrorCode.Success)
                 {
@@ -2077,16 +2077,16 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 ControlState state = ControlState.Idle;
                 switch (intValue)
                 {
-                    case 3:
+                    case UposConst.UPOS_S_BUSY:
                         state = ControlState.Busy;
                         break;
-                    case 1:
+                    case UposConst.UPOS_S_CLOSED:
                         state = ControlState.Closed;
                         break;
-                    case 4:
+                    case UposConst.UPOS_S_ERROR:
                         state = ControlState.Error;
                         break;
-                    case 2:
+                    case UposConst.UPOS_S_IDLE:
                         state = ControlState.Idle;
                         break;
                     default:
@@ -2174,26 +2174,26 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
             switch (lEventParam3)
             {
-                case 2:
+                case UposConst.UPOS_EL_INPUT:
                     el = ErrorLocus.Input;
                     break;
-                case 3:
+                case UposConst.UPOS_EL_INPUT_DATA:
                     el = ErrorLocus.InputData;
                     break;
-                case 1:
+                case UposConst.UPOS_EL_OUTPUT:
                     el = ErrorLocus.Output;
                     break;
             }
 
             switch (pErrorResponse)
             {
-                case 12:
+                case UposConst.UPOS_ER_CLEAR:
                     er = ErrorResponse.Clear;
                     break;
-                case 13:
+                case UposConst.UPOS_ER_CONTINUEINPUT:
                     er = ErrorResponse.ContinueInput;
                     break;
-                case 11:
+                case UposConst.UPOS_ER_RETRY:
                     er = ErrorResponse.Retry;
                     break;
             }
@@ -2209,13 +2209,13 @@ namespace jp.co.mivolix.FiscalDriver.EJ
             switch (args.ErrorResponse)
             {
                 case (ErrorResponse.Clear):
-                    pErrorResponse = 12;
+                    pErrorResponse = UposConst.UPOS_ER_CLEAR;
                     break;
                 case (ErrorResponse.ContinueInput):
-                    pErrorResponse = 13;
+                    pErrorResponse = UposConst.UPOS_ER_CONTINUEINPUT;
                     break;
                 case (ErrorResponse.Retry):
-                    pErrorResponse = 11;
+                    pErrorResponse = UposConst.UPOS_ER_RETRY;
                     break;
                 default:
                     break;
@@ -2300,11 +2300,11 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 iRCEX = 0;
                 strbuf = new StringBuilder();
                 if (statistics == StatisticCategories.All)
-                    strbuf.Append("");
+                    strbuf.Append(UposStatConst.UPOS_STAT_All);
                 else if (statistics == StatisticCategories.Manufacturer)
-                    strbuf.Append("M_");
+                    strbuf.Append(UposStatConst.UPOS_STAT_Manufacturer);
                 else
-                    strbuf.Append("U_");
+                    strbuf.Append(UposStatConst.UPOS_STAT_Upos);
                 strbuf.Append("=");
                 strbuf.Append(value.ToString());
 
@@ -2359,7 +2359,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 CheckOpenClaimEnabled();
 
                 int iRCEX = 0;
-                int iResult = 5;
+                int iResult = UposConst.UPOS_CFV_FIRMWARE_UNKNOWN;
                 int iRet;
                 CompareFirmwareResult result;
 
@@ -2374,11 +2374,11 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 switch (iResult)
                 {
-                    case 4: result = CompareFirmwareResult.Different; break;
-                    case 3: result = CompareFirmwareResult.Newer; break;
-                    case 1: result = CompareFirmwareResult.Older; break;
-                    case 2: result = CompareFirmwareResult.Same; break;
-                    case 5: result = CompareFirmwareResult.Unknown; break;
+                    case UposConst.UPOS_CFV_FIRMWARE_DIFFERENT: result = CompareFirmwareResult.Different; break;
+                    case UposConst.UPOS_CFV_FIRMWARE_NEWER: result = CompareFirmwareResult.Newer; break;
+                    case UposConst.UPOS_CFV_FIRMWARE_OLDER: result = CompareFirmwareResult.Older; break;
+                    case UposConst.UPOS_CFV_FIRMWARE_SAME: result = CompareFirmwareResult.Same; break;
+                    case UposConst.UPOS_CFV_FIRMWARE_UNKNOWN: result = CompareFirmwareResult.Unknown; break;
                     default:
                         result = CompareFirmwareResult.Unknown;
                         break;

@@ -6,7 +6,7 @@ using Microsoft.PointOfService;
 
 namespace jp.co.mivolix.FiscalDriver.FiscalPrinter
 {
-    [ServiceObject(DeviceType.FiscalPrinter, "MIVOLIX FiscalPrinter", "MIVOLIX FiscalDriver For FiscalPrinter", 112, 30)]
+    [ServiceObject(DeviceType.FiscalPrinter, "MIVOLIX FiscalPrinter", "MIVOLIX FiscalDriver For FiscalPrinter", WrapperConst.MAJOR_VERSION, WrapperConst.MINOR_VERSION)]
     public class CommonFiscalPrinterService : Microsoft.PointOfService.FiscalPrinter
     {
         private const string DeviceCategory = "FiscalPrinter";

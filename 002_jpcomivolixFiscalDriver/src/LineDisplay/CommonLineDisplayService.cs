@@ -5,7 +5,7 @@ using Microsoft.PointOfService;
 
 namespace jp.co.mivolix.FiscalDriver.LineDisplay
 {
-    [ServiceObject(DeviceType.LineDisplay, "MIVOLIX LineDisplay", "MIVOLIX FiscalDriver For LineDisplay", 112, 30)]
+    [ServiceObject(DeviceType.LineDisplay, "MIVOLIX LineDisplay", "MIVOLIX FiscalDriver For LineDisplay", WrapperConst.MAJOR_VERSION, WrapperConst.MINOR_VERSION)]
     public class CommonLineDisplayService : Microsoft.PointOfService.LineDisplay
     {
         const string DeviceCategory = "LineDisplay";
@@ -201,9 +201,9 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapBlink, out v, DLLHandler);
                 switch (v)
                 {
-                    case 1: d = DisplayBlink.All; break;
-                    case 2: d = DisplayBlink.Each; break;
-                    case 0: d = DisplayBlink.None; break;
+                    case UposLineDisplayConst.DISP_CB_BLINKALL: d = DisplayBlink.All; break;
+                    case UposLineDisplayConst.DISP_CB_BLINKEACH: d = DisplayBlink.Each; break;
+                    case UposLineDisplayConst.DISP_CB_NOBLINK: d = DisplayBlink.None; break;
                     default: d = DisplayBlink.None; break;
                 }
                 return d;
@@ -240,12 +240,12 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapCharacterSet, out v, DLLHandler);
                 switch (v)
                 {
-                    case 1: d = CharacterSetCapability.Alpha; break;
-                    case 998: d = CharacterSetCapability.Ascii; break;
-                    case 10: d = CharacterSetCapability.Kana; break;
-                    case 11: d = CharacterSetCapability.Kanji; break;
-                    case 0: d = CharacterSetCapability.Numeric; break;
-                    case 997: d = CharacterSetCapability.Unicode; break;
+                    case UposLineDisplayConst.DISP_CCS_ALPHA: d = CharacterSetCapability.Alpha; break;
+                    case UposLineDisplayConst.DISP_CCS_ASCII: d = CharacterSetCapability.Ascii; break;
+                    case UposLineDisplayConst.DISP_CCS_KANA: d = CharacterSetCapability.Kana; break;
+                    case UposLineDisplayConst.DISP_CCS_KANJI: d = CharacterSetCapability.Kanji; break;
+                    case UposLineDisplayConst.DISP_CCS_NUMERIC: d = CharacterSetCapability.Numeric; break;
+                    case UposLineDisplayConst.DISP_CCS_UNICODE: d = CharacterSetCapability.Unicode; break;
                     default: d = CharacterSetCapability.Numeric; break;
                 }
                 return d;
@@ -261,14 +261,14 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapCursorType, out v, DLLHandler);
                 switch (v)
                 {
-                    case 64:    d = DisplayCursors.Blink;       break;
-                    case 2:     d = DisplayCursors.Block;       break;
-                    case 1:     d = DisplayCursors.Fixed;       break;
-                    case 4:     d = DisplayCursors.HalfBlock;   break;
-                    case 32:    d = DisplayCursors.Other;       break;
-                    case 16:    d = DisplayCursors.Reverse;     break;
-                    case 8:     d = DisplayCursors.Underline;   break;
-                    case 0:     d = DisplayCursors.None;        break;
+                    case UposLineDisplayConst.DISP_CCT_BLINK: d = DisplayCursors.Blink;       break;
+                    case UposLineDisplayConst.DISP_CCT_BLOCK: d = DisplayCursors.Block;       break;
+                    case UposLineDisplayConst.DISP_CCT_FIXED: d = DisplayCursors.Fixed;       break;
+                    case UposLineDisplayConst.DISP_CCT_HALFBLOCK: d = DisplayCursors.HalfBlock;   break;
+                    case UposLineDisplayConst.DISP_CCT_OTHER: d = DisplayCursors.Other;       break;
+                    case UposLineDisplayConst.DISP_CCT_REVERSE: d = DisplayCursors.Reverse;     break;
+                    case UposLineDisplayConst.DISP_CCT_UNDERLINE: d = DisplayCursors.Underline;   break;
+                    case UposLineDisplayConst.DISP_CCT_NONE: d = DisplayCursors.None;        break;
                     default:    d = (DisplayCursors)v;          break;
                 }
                 return d;
@@ -334,8 +334,8 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapReadBack, out v, DLLHandler);
                 switch (v)
                 {
-                    case 1:     d = DisplayReadBack.Character;  break;
-                    case 0:     d = DisplayReadBack.None;       break;
+                    case UposLineDisplayConst.DISP_CRB_SINGLE: d = DisplayReadBack.Character;  break;
+                    case UposLineDisplayConst.DISP_CRB_NONE: d = DisplayReadBack.None;       break;
                     default:    d = DisplayReadBack.None;       break;
                 }
                 return d;
@@ -351,9 +351,9 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 GetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CapReverse, out v, DLLHandler);
                 switch (v)
                 {
-                    case 1:     d = DisplayReverse.All;     break;
-                    case 2:     d = DisplayReverse.Each;    break;
-                    case 0:     d = DisplayReverse.None;    break;
+                    case UposLineDisplayConst.DISP_CR_REVERSEALL: d = DisplayReverse.All;     break;
+                    case UposLineDisplayConst.DISP_CR_REVERSEEACH: d = DisplayReverse.Each;    break;
+                    case UposLineDisplayConst.DISP_CR_NONE: d = DisplayReverse.None;    break;
                     default:    d = DisplayReverse.None;    break;
                 }
                 return d;
@@ -558,14 +558,14 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 DisplayCursors lCursor = DisplayCursors.None;
                 switch (lValue)
                 {
-                    case 268435456: lCursor = DisplayCursors.Blink; break;
-                    case 2: lCursor = DisplayCursors.Block; break;
-                    case 1: lCursor = DisplayCursors.Fixed; break;
-                    case 3: lCursor = DisplayCursors.HalfBlock; break;
-                    case 6: lCursor = DisplayCursors.Other; break;
-                    case 5: lCursor = DisplayCursors.Reverse; break;
-                    case 4: lCursor = DisplayCursors.Underline; break;
-                    case 0: lCursor = DisplayCursors.None; break;
+                    case UposLineDisplayConst.DISP_CT_BLINK: lCursor = DisplayCursors.Blink; break;
+                    case UposLineDisplayConst.DISP_CT_BLOCK: lCursor = DisplayCursors.Block; break;
+                    case UposLineDisplayConst.DISP_CT_FIXED: lCursor = DisplayCursors.Fixed; break;
+                    case UposLineDisplayConst.DISP_CT_HALFBLOCK: lCursor = DisplayCursors.HalfBlock; break;
+                    case UposLineDisplayConst.DISP_CT_OTHER: lCursor = DisplayCursors.Other; break;
+                    case UposLineDisplayConst.DISP_CT_REVERSE: lCursor = DisplayCursors.Reverse; break;
+                    case UposLineDisplayConst.DISP_CT_UNDERLINE: lCursor = DisplayCursors.Underline; break;
+                    case UposLineDisplayConst.DISP_CT_NONE: lCursor = DisplayCursors.None; break;
                     default: lCursor = DisplayCursors.None; break;
                 }
                 return lCursor;
@@ -578,15 +578,15 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     int CursorType = 0;
                     switch (value)
                     {
-                        case DisplayCursors.Fixed: CursorType = 1; break;
-                        case DisplayCursors.Block: CursorType = 2; break;
-                        case DisplayCursors.HalfBlock: CursorType = 3; break;
-                        case DisplayCursors.Underline: CursorType = 4; break;
-                        case DisplayCursors.Reverse: CursorType = 5; break;
-                        case DisplayCursors.Other: CursorType = 6; break;
-                        case DisplayCursors.Blink: CursorType = 268435456; break;
-                        case DisplayCursors.None: CursorType = 0; break;
-                        default: CursorType = 0; break;
+                        case DisplayCursors.Fixed: CursorType = UposLineDisplayConst.DISP_CT_FIXED; break;
+                        case DisplayCursors.Block: CursorType = UposLineDisplayConst.DISP_CT_BLOCK; break;
+                        case DisplayCursors.HalfBlock: CursorType = UposLineDisplayConst.DISP_CT_HALFBLOCK; break;
+                        case DisplayCursors.Underline: CursorType = UposLineDisplayConst.DISP_CT_UNDERLINE; break;
+                        case DisplayCursors.Reverse: CursorType = UposLineDisplayConst.DISP_CT_REVERSE; break;
+                        case DisplayCursors.Other: CursorType = UposLineDisplayConst.DISP_CT_OTHER; break;
+                        case DisplayCursors.Blink: CursorType = UposLineDisplayConst.DISP_CT_BLINK; break;
+                        case DisplayCursors.None: CursorType = UposLineDisplayConst.DISP_CT_NONE; break;
+                        default: CursorType = UposLineDisplayConst.DISP_CT_NONE; break;
                     }
                     int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_CursorType, CursorType, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
@@ -783,7 +783,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     pData = Marshal.StringToHGlobalUni(str);
 
                     pReply = pData;
-                    lRC = DirectIO(command, ref data, 2, ref pReply, str.Length, out lRCEX, DLLHandler);
+                    lRC = DirectIO(command, ref data, UposConst.DIO_OBJ_TYPE_STRING, ref pReply, str.Length, out lRCEX, DLLHandler);
                 }
                 else if (obj is byte[])
                 {
@@ -799,7 +799,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         pData = IntPtr.Zero;
                     }
                     pReply = pData;
-                    lRC = DirectIO(command, ref data, 1, ref pReply, bArray.Length, out lRCEX, DLLHandler);
+                    lRC = DirectIO(command, ref data, UposConst.DIO_OBJ_TYPE_BYTE, ref pReply, bArray.Length, out lRCEX, DLLHandler);
                 }
                 else
                 {
@@ -851,7 +851,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lRCEX = 0;
-                int lRC = DisplayText(data, 0, out lRCEX, DLLHandler);
+                int lRC = DisplayText(data, UposLineDisplayConst.DISP_DT_NORMAL, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
@@ -866,10 +866,10 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 int lRCEX = 0;
                 switch (attribute)
                 {
-                    case DisplayTextMode.Blink: lAttribute = 1; break;
-                    case DisplayTextMode.Blink | DisplayTextMode.Reverse: lAttribute = 3; break;
-                    case DisplayTextMode.Normal: lAttribute = 0; break;
-                    case DisplayTextMode.Reverse: lAttribute = 2; break;
+                    case DisplayTextMode.Blink: lAttribute = UposLineDisplayConst.DISP_DT_BLINK; break;
+                    case DisplayTextMode.Blink | DisplayTextMode.Reverse: lAttribute = UposLineDisplayConst.DISP_DT_BLINK_REVERSE; break;
+                    case DisplayTextMode.Normal: lAttribute = UposLineDisplayConst.DISP_DT_NORMAL; break;
+                    case DisplayTextMode.Reverse: lAttribute = UposLineDisplayConst.DISP_DT_REVERSE; break;
                 }
                 int lRC = DisplayText(data, lAttribute, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
@@ -884,7 +884,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lRCEX = 0;
-                int lRC = DisplayTextAt(row, column, data, 0, out lRCEX, DLLHandler);
+                int lRC = DisplayTextAt(row, column, data, UposLineDisplayConst.DISP_DT_NORMAL, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
@@ -901,10 +901,10 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 int lRCEX = 0;
                 switch (attribute)
                 {
-                    case DisplayTextMode.Blink: lAttribute = 1; break;
-                    case DisplayTextMode.Blink | DisplayTextMode.Reverse: lAttribute = 3; break;
-                    case DisplayTextMode.Normal: lAttribute = 0; break;
-                    case DisplayTextMode.Reverse: lAttribute = 2; break;
+                    case DisplayTextMode.Blink: lAttribute = UposLineDisplayConst.DISP_DT_BLINK; break;
+                    case DisplayTextMode.Blink | DisplayTextMode.Reverse: lAttribute = UposLineDisplayConst.DISP_DT_BLINK_REVERSE; break;
+                    case DisplayTextMode.Normal: lAttribute = UposLineDisplayConst.DISP_DT_NORMAL; break;
+                    case DisplayTextMode.Reverse: lAttribute = UposLineDisplayConst.DISP_DT_REVERSE; break;
                 }
                 int lRC = DisplayTextAt(row, column, data, lAttribute, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
@@ -994,8 +994,8 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 DisplayMarqueeFormat lFormat = DisplayMarqueeFormat.Place;
                 switch (lValue)
                 {
-                    case 1: lFormat = DisplayMarqueeFormat.Place; break;
-                    case 0: lFormat = DisplayMarqueeFormat.Walk; break;
+                    case UposLineDisplayConst.DISP_MF_PLACE: lFormat = DisplayMarqueeFormat.Place; break;
+                    case UposLineDisplayConst.DISP_MF_WALK: lFormat = DisplayMarqueeFormat.Walk; break;
                     default: lFormat = DisplayMarqueeFormat.Walk; break;
                 }
                 return lFormat;
@@ -1008,9 +1008,9 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     int lRCEX = 0;
                     switch (value)
                     {
-                        case DisplayMarqueeFormat.Place: lMarqueeFormat = 1; break;
-                        case DisplayMarqueeFormat.Walk: lMarqueeFormat = 0; break;
-                        default: lMarqueeFormat = 1; break;
+                        case DisplayMarqueeFormat.Place: lMarqueeFormat = UposLineDisplayConst.DISP_MF_PLACE; break;
+                        case DisplayMarqueeFormat.Walk: lMarqueeFormat = UposLineDisplayConst.DISP_MF_WALK; break;
+                        default: lMarqueeFormat = UposLineDisplayConst.DISP_MF_PLACE; break;
                     }
                     int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeFormat, lMarqueeFormat, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
@@ -1052,12 +1052,12 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 DisplayMarqueeType lType = DisplayMarqueeType.None;
                 switch (lValue)
                 {
-                    case 2: lType = DisplayMarqueeType.Down; break;
-                    case 5: lType = DisplayMarqueeType.Init; break;
-                    case 3: lType = DisplayMarqueeType.Left; break;
-                    case 4: lType = DisplayMarqueeType.Right; break;
-                    case 1: lType = DisplayMarqueeType.Up; break;
-                    case 0: lType = DisplayMarqueeType.None; break;
+                    case UposLineDisplayConst.DISP_MT_DOWN: lType = DisplayMarqueeType.Down; break;
+                    case UposLineDisplayConst.DISP_MT_INIT: lType = DisplayMarqueeType.Init; break;
+                    case UposLineDisplayConst.DISP_MT_LEFT: lType = DisplayMarqueeType.Left; break;
+                    case UposLineDisplayConst.DISP_MT_RIGHT: lType = DisplayMarqueeType.Right; break;
+                    case UposLineDisplayConst.DISP_MT_UP: lType = DisplayMarqueeType.Up; break;
+                    case UposLineDisplayConst.DISP_MT_NONE: lType = DisplayMarqueeType.None; break;
                     default: lType = DisplayMarqueeType.None; break;
                 }
 
@@ -1071,13 +1071,13 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     int lRCEX = 0;
                     switch (value)
                     {
-                        case DisplayMarqueeType.Down: lMarqueeType = 2; break;
-                        case DisplayMarqueeType.Init: lMarqueeType = 5; break;
-                        case DisplayMarqueeType.Left: lMarqueeType = 3; break;
-                        case DisplayMarqueeType.None: lMarqueeType = 0; break;
-                        case DisplayMarqueeType.Right: lMarqueeType = 4; break;
-                        case DisplayMarqueeType.Up: lMarqueeType = 1; break;
-                        default: lMarqueeType = 0; break;
+                        case DisplayMarqueeType.Down: lMarqueeType = UposLineDisplayConst.DISP_MT_DOWN; break;
+                        case DisplayMarqueeType.Init: lMarqueeType = UposLineDisplayConst.DISP_MT_INIT; break;
+                        case DisplayMarqueeType.Left: lMarqueeType = UposLineDisplayConst.DISP_MT_LEFT; break;
+                        case DisplayMarqueeType.None: lMarqueeType = UposLineDisplayConst.DISP_MT_NONE; break;
+                        case DisplayMarqueeType.Right: lMarqueeType = UposLineDisplayConst.DISP_MT_RIGHT; break;
+                        case DisplayMarqueeType.Up: lMarqueeType = UposLineDisplayConst.DISP_MT_UP; break;
+                        default: lMarqueeType = UposLineDisplayConst.DISP_MT_NONE; break;
                     }
                     int lRC = SetPropertyNumber(UposLineDisplayHiConst.PIDXDisp_MarqueeType, lMarqueeType, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
@@ -1220,11 +1220,11 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 int lRCEX = 0;
                 switch (direction)
                 {
-                    case DisplayScrollText.Down: lDir = 2; break;
-                    case DisplayScrollText.Left: lDir = 3; break;
-                    case DisplayScrollText.Right: lDir = 4; break;
-                    case DisplayScrollText.Up: lDir = 1; break;
-                    default: lDir = 3; break;
+                    case DisplayScrollText.Down: lDir = UposLineDisplayConst.DISP_ST_DOWN; break;
+                    case DisplayScrollText.Left: lDir = UposLineDisplayConst.DISP_ST_LEFT; break;
+                    case DisplayScrollText.Right: lDir = UposLineDisplayConst.DISP_ST_RIGHT; break;
+                    case DisplayScrollText.Up: lDir = UposLineDisplayConst.DISP_ST_UP; break;
+                    default: lDir = UposLineDisplayConst.DISP_ST_LEFT; break;
                 }
                 int lRC = ScrollText(lDir, units, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
@@ -1268,9 +1268,9 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 int lAttribute = 0;
                 switch (attribute)
                 {
-                    case DisplaySetDescriptor.Blink: lAttribute = 2; break;
-                    case DisplaySetDescriptor.On: lAttribute = 1; break;
-                    case DisplaySetDescriptor.Off: lAttribute = 0; break;
+                    case DisplaySetDescriptor.Blink: lAttribute = UposLineDisplayConst.DISP_SD_BLINK; break;
+                    case DisplaySetDescriptor.On: lAttribute = UposLineDisplayConst.DISP_SD_ON; break;
+                    case DisplaySetDescriptor.Off: lAttribute = UposLineDisplayConst.DISP_SD_OFF; break;
                 }
                 int lRC = SetDescriptor(descriptor, lAttribute, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
@@ -1528,7 +1528,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lValue = 0;
                 GetPropertyNumber(UposHiConst.PIDX_PowerNotify, out lValue, DLLHandler);
-                if (lValue == 1)
+                if (lValue == UposConst.UPOS_PN_ENABLED)
                 {
                     return PowerNotification.Enabled;
                 }
@@ -1542,7 +1542,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                     int lRCEX = 0;
                     if (value == PowerNotification.Enabled)
                     {
-                        iValue = 1;
+                        iValue = UposConst.UPOS_PN_ENABLED;
                     }
                     int lRC = SetPropertyNumber(UposHiConst.PIDX_PowerNotify, iValue, out lRCEX, DLLHandler);
                     if (lRC != UposConst.UPOS_SUCCESS)
@@ -1566,7 +1566,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                         return PowerState.Off;
                     case UposConst.UPOS_PS_OFFLINE:
                         return PowerState.Offline;
-                    case 2004:
+                    case UposConst.UPOS_PS_OFF_OFFLINE:
                         return PowerState.OffOffline;
                     case UposConst.UPOS_PS_ONLINE:
                         return PowerState.Online;
@@ -1635,17 +1635,17 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 string lStatistics = "";
                 if (statistics == StatisticCategories.All)
                 {
-                    lStatistics = "";
+                    lStatistics = UposStatConst.UPOS_STAT_All;
                 }
                 else
                 {
                     if (statistics == StatisticCategories.Manufacturer)
                     {
-                        lStatistics = "M_";
+                        lStatistics = UposStatConst.UPOS_STAT_Manufacturer;
                     }
                     else
                     {
-                        lStatistics = "U_";
+                        lStatistics = UposStatConst.UPOS_STAT_Upos;
                     }
                 }
                 int lRCEX = 0;
@@ -1663,7 +1663,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             {
                 CheckOpen();
                 int lRCEX = 0;
-                int lRC = ResetStatistics("", out lRCEX, DLLHandler);
+                int lRC = ResetStatistics(UposStatConst.UPOS_STAT_All, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
@@ -1729,17 +1729,17 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 string lStatistics = "";
                 if (statistics == StatisticCategories.All)
                 {
-                    lStatistics = "";
+                    lStatistics = UposStatConst.UPOS_STAT_All;
                 }
                 else
                 {
                     if (statistics == StatisticCategories.Manufacturer)
                     {
-                        lStatistics = "M_";
+                        lStatistics = UposStatConst.UPOS_STAT_Manufacturer;
                     }
                     else
                     {
-                        lStatistics = "U_";
+                        lStatistics = UposStatConst.UPOS_STAT_Upos;
                     }
                 }
                 int lRCEX = 0;
@@ -1765,7 +1765,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 int lRCEX = 0;
                 string data = "";
                 IntPtr pBuf = IntPtr.Zero;
-                int lRC = RetrieveStatistics("", ref pBuf, out lRCEX, DLLHandler);
+                int lRC = RetrieveStatistics(UposStatConst.UPOS_STAT_All, ref pBuf, out lRCEX, DLLHandler);
                 if (lRC != UposConst.UPOS_SUCCESS)
                 {
                     throw CreatePosControlException(lRC, lRCEX);
@@ -1881,17 +1881,17 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 StringBuilder buff = new System.Text.StringBuilder();
                 if (statistics == StatisticCategories.All)
                 {
-                    buff.Append("");
+                    buff.Append(UposStatConst.UPOS_STAT_All);
                 }
                 else
                 {
                     if (statistics == StatisticCategories.Manufacturer)
                     {
-                        buff.Append("M_");
+                        buff.Append(UposStatConst.UPOS_STAT_Manufacturer);
                     }
                     else
                     {
-                        buff.Append("U_");
+                        buff.Append(UposStatConst.UPOS_STAT_Upos);
                     }
                 }
                 buff.Append("=");
@@ -1946,19 +1946,19 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CompareFirmwareResult lResult = CompareFirmwareResult.Unknown;
                 switch (lFirmware)
                 {
-                    case 4:
+                    case UposConst.UPOS_CFV_FIRMWARE_DIFFERENT:
                         lResult = CompareFirmwareResult.Different;
                         break;
-                    case 2:
+                    case UposConst.UPOS_CFV_FIRMWARE_SAME:
                         lResult = CompareFirmwareResult.Same;
                         break;
-                    case 1:
+                    case UposConst.UPOS_CFV_FIRMWARE_OLDER:
                         lResult = CompareFirmwareResult.Earlier;
                         break;
-                    case 3:
+                    case UposConst.UPOS_CFV_FIRMWARE_NEWER:
                         lResult = CompareFirmwareResult.Later;
                         break;
-                    case 5:
+                    case UposConst.UPOS_CFV_FIRMWARE_UNKNOWN:
                         lResult = CompareFirmwareResult.Unknown;
                         break;
                     default:
