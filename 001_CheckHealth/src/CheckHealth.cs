@@ -15,7 +15,7 @@ namespace CheckHealth {
 			PosCommon posCommon = null;
 			try {
 				DeviceInfo deviceInfo = posExplorer.GetDevice(args[0], args[1]);
-				posCommon = (PosCommon)posExplorer.CreateInstance(deviceInfo);
+				posCommon = posExplorer.CreateInstance(deviceInfo);
 				}
 			catch {
 				MessageBox.Show(GetClassError(), "CheckHealth", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -83,28 +83,23 @@ namespace CheckHealth {
 			}
 
 		static String GetArgumentError() {
-			String msg = "Argument Error";
-			return msg;
+			return "Argument Error";
 			}
 
 		static String GetClassError() {
-			String msg = "Class Error";
-			return msg;
+			return "Class Error";
 			}
 
 		static String GetOpenError() {
-			String msg = "Open Error";
-			return msg;
+			return "Open Error";
 			}
 
 		static String GetClaimError() {
-			String msg = "Claim Error";
-			return msg;
+			return "Claim Error";
 			}
 
 		static String GetEnableError() {
-			String msg = "Enable Error";
-			return msg;
+			return "Enable Error";
 			}
 
 		}

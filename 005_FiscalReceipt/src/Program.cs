@@ -25,7 +25,7 @@ namespace FiscalReceipt
 
                 //Get the device ("FiscalPrinter1")
                 DeviceInfo deviceInfo = posExplorer.GetDevice("FiscalPrinter", "FiscalPrinter1");
-                posCommonFP = (PosCommon)posExplorer.CreateInstance(deviceInfo);
+                posCommonFP = posExplorer.CreateInstance(deviceInfo);
                 posCommonFP.StatusUpdateEvent += new StatusUpdateEventHandler(co_OnStatusUpdateEvent);
 
                 FiscalPrinter fiscalPrinterFP = (FiscalPrinter)posCommonFP;

@@ -55,7 +55,7 @@ namespace NonFiscalReceipt
 
                 // Get device and create instance
                 DeviceInfo device = posExplorer.GetDevice("FiscalPrinter", "FiscalPrinter1");
-                posCommonFP = (PosCommon)posExplorer.CreateInstance(device);
+                posCommonFP = posExplorer.CreateInstance(device);
 
                 // Register for status updates
                 posCommonFP.StatusUpdateEvent += new StatusUpdateEventHandler(co_OnStatusUpdateEvent);

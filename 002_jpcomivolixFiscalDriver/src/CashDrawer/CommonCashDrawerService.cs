@@ -535,8 +535,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                     else System.Runtime.InteropServices.Marshal.Copy(ptrReply, (byte[])obj, 0, ((byte[])obj).Length);
                     DeleteBSTRBuffer(ref ptrReply, this.DLLHandler);
                 }
-                Microsoft.PointOfService.DirectIOData result = new Microsoft.PointOfService.DirectIOData(data, obj);
-                return result;
+                return new Microsoft.PointOfService.DirectIOData(data, obj);
             }
         }
         public override bool FreezeEvents
@@ -764,16 +763,14 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             {
                 this.CheckOpen();
                 int rcex = 0;
-                string str = statistic;
                 string result = "";
                 System.IntPtr buf = new System.IntPtr();
-                int n = RetrieveStatistics(str, ref buf, out rcex, this.DLLHandler);
+                int n = RetrieveStatistics(statistic, ref buf, out rcex, this.DLLHandler);
                 if (n != 0)
                 {
                     throw this.CreatePosControlException(n, rcex);
                 }
-                string text = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
-                result = text;
+                result = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
                 DeleteBSTRBuffer(ref buf, this.DLLHandler);
                 return result;
             }
@@ -802,8 +799,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 {
                     throw this.CreatePosControlException(n, rcex);
                 }
-                string text = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
-                result = text;
+                result = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
                 DeleteBSTRBuffer(ref buf, this.DLLHandler);
                 return result;
             }
@@ -834,8 +830,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 {
                     throw this.CreatePosControlException(n, rcex);
                 }
-                string text = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
-                result = text;
+                result = System.Runtime.InteropServices.Marshal.PtrToStringUni(buf);
                 DeleteBSTRBuffer(ref buf, this.DLLHandler);
                 return result;
             }
@@ -1100,8 +1095,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             strValuePtr = new System.IntPtr();
             GetPropertyString(id, ref strValuePtr, dllhandler);
 
-            string text = System.Runtime.InteropServices.Marshal.PtrToStringUni(strValuePtr);
-            result = text;
+            result = System.Runtime.InteropServices.Marshal.PtrToStringUni(strValuePtr);
             DeleteBSTRBuffer(ref strValuePtr, dllhandler);
             return result;
         }

@@ -952,7 +952,6 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 int lRCEX;
                 IntPtr pBuffer = new IntPtr();
                 String strRetVal = "";
-                String strResult;
 
                 switch (markerType)
                 {
@@ -986,8 +985,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 }
                 else
                 {
-                    strResult = Marshal.PtrToStringUni(pBuffer);
-                    strRetVal = strResult;
+                    strRetVal = Marshal.PtrToStringUni(pBuffer);
                     DeleteBSTRBuffer(ref pBuffer, DLLHandler);
                 }
 
@@ -1006,7 +1004,6 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 int lRCEX;
                 IntPtr pBuffer = new IntPtr();
                 String strRetVal = "";
-                String strResult;
 
                 switch (markerType)
                 {
@@ -1040,8 +1037,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 }
                 else
                 {
-                    strResult = Marshal.PtrToStringUni(pBuffer);
-                    strRetVal = strResult;
+                    strRetVal = Marshal.PtrToStringUni(pBuffer);
                     DeleteBSTRBuffer(ref pBuffer, DLLHandler);
                 }
 
@@ -1061,7 +1057,6 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 int lRCEX;
                 IntPtr pBuffer = new IntPtr();
                 String strRetVal = "";
-                String strResult;
 
                 switch (markerType)
                 {
@@ -1096,8 +1091,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 }
                 else
                 {
-                    strResult = Marshal.PtrToStringUni(pBuffer);
-                    strRetVal = strResult;
+                    strRetVal = Marshal.PtrToStringUni(pBuffer);
                     DeleteBSTRBuffer(ref pBuffer, DLLHandler);
                 }
 
@@ -1115,7 +1109,6 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 int lRCEX;
                 String strRetVal = "";
                 IntPtr pBuffer = new IntPtr();
-                String strResult;
 
                 retval = RetrieveMarkersDateTime(marker, ref pBuffer, out lRCEX, DLLHandler);
 
@@ -1125,8 +1118,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 }
                 else
                 {
-                    strResult = Marshal.PtrToStringUni(pBuffer);
-                    strRetVal = strResult;
+                    strRetVal = Marshal.PtrToStringUni(pBuffer);
                     DeleteBSTRBuffer(ref pBuffer, DLLHandler);
                 }
 
@@ -1911,7 +1903,6 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 int lRCEX;
                 String strParam, strRetVal;
                 IntPtr pPlrpstrBuffer;
-                String strResult;
                 int retval;
 
                 lRCEX = 0;
@@ -1928,8 +1919,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 }
                 else
                 {
-                    strResult = Marshal.PtrToStringUni(pPlrpstrBuffer);
-                    strRetVal = strResult;
+                    strRetVal = Marshal.PtrToStringUni(pPlrpstrBuffer);
                     DeleteBSTRBuffer(ref pPlrpstrBuffer, DLLHandler);
                 }
 
@@ -1959,7 +1949,6 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 String strParam = stringBuilder.ToString();
                 String strRetVal = "";
                 IntPtr pPlrpstrBuffer = new IntPtr();
-                String strResult;
 
                 retval = RetrieveStatistics(strParam, ref pPlrpstrBuffer, out lRCEX, DLLHandler);
 
@@ -1968,8 +1957,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                     throw CreatePosControlException(retval, lRCEX);
                 }
 
-                strResult = Marshal.PtrToStringUni(pPlrpstrBuffer);
-                strRetVal = strResult;
+                strRetVal = Marshal.PtrToStringUni(pPlrpstrBuffer);
                 DeleteBSTRBuffer(ref pPlrpstrBuffer, DLLHandler);
 
 
@@ -2001,7 +1989,6 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
                 lRCEX = 0;
                 String strRetVal = "";
-                String strResult;
 
                 retval = RetrieveStatistics(strStatCategories, ref pPlrpstrBuffer, out lRCEX, DLLHandler);
 
@@ -2010,8 +1997,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                     throw CreatePosControlException(retval, lRCEX);
                 }
 
-                strResult = Marshal.PtrToStringUni(pPlrpstrBuffer);
-                strRetVal = strResult;
+                strRetVal = Marshal.PtrToStringUni(pPlrpstrBuffer);
                 DeleteBSTRBuffer(ref pPlrpstrBuffer, DLLHandler);
 
 
@@ -2412,8 +2398,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
             String strRetVal = "";
             IntPtr pBufferPtr = new IntPtr();
             GetPropertyString(id, ref pBufferPtr, dllhandler);
-            String strResult = Marshal.PtrToStringUni(pBufferPtr);
-            strRetVal = strResult;
+            strRetVal = Marshal.PtrToStringUni(pBufferPtr);
             DeleteBSTRBuffer(ref pBufferPtr, dllhandler);
 
             return strRetVal;

@@ -1685,8 +1685,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
-                string str = Marshal.PtrToStringUni(pBuf);
-                data = str;
+                data = Marshal.PtrToStringUni(pBuf);
                 DeleteBSTRBuffer(ref pBuf, DLLHandler);
                 return data;
             }
@@ -1715,8 +1714,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
-                string str = Marshal.PtrToStringUni(pBuf);
-                data = str;
+                data = Marshal.PtrToStringUni(pBuf);
                 DeleteBSTRBuffer(ref pBuf, DLLHandler);
                 return data;
             }
@@ -1750,8 +1748,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 {
                     throw CreatePosControlException(lRC, lRCEX);
                 }
-                string str = Marshal.PtrToStringUni(pBuf);
-                data = str;
+                data = Marshal.PtrToStringUni(pBuf);
                 DeleteBSTRBuffer(ref pBuf, DLLHandler);
                 return data;
             }
@@ -1990,8 +1987,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
             string retStr = "";
             IntPtr pBuf = IntPtr.Zero;
             GetPropertyString(id, ref pBuf, dllhandler);
-            String str = Marshal.PtrToStringUni(pBuf);
-            retStr = str;
+            retStr = Marshal.PtrToStringUni(pBuf);
             DeleteBSTRBuffer(ref pBuf, dllhandler);
             return retStr;
         }
