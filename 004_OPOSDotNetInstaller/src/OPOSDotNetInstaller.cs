@@ -45,10 +45,8 @@ namespace OPOSDotNetInstaller
         /// </summary>
         private bool DirectoryEmpty(string path)
         {
-            bool r =
-                Directory.GetFiles(path).Length == 0
+            return Directory.GetFiles(path).Length == 0
                 && Directory.GetDirectories(path).Length == 0;
-            return r;
         }
 
         /// <summary>
@@ -118,14 +116,14 @@ namespace OPOSDotNetInstaller
             InstallInfo.Get.LoadCopiedFiles(savedState);
             InstallInfo.Get.DeleteFiles();
             string NodePath = GetProgramData() + @"\MIVOLIX\UPOSDriverForFiscal";
-            string parentPath = NodePath + @"\OPOS.NET";
+            string oposNetPath = NodePath + @"\OPOS.NET";
 
             try
             {
                 // OPOS.NET is removed first, since its parent can only be empty once it is gone.
-                if (Directory.Exists(parentPath) && DirectoryEmpty(parentPath))
+                if (Directory.Exists(oposNetPath) && DirectoryEmpty(oposNetPath))
                 {
-                    Directory.Delete(parentPath);
+                    Directory.Delete(oposNetPath);
                 }
 
                 string pathValue = InstallInfo.Get.BaseInstallPath;
