@@ -14,7 +14,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
         // DLL の Export Function の Import
         [DllImport("kernel32", SetLastError = true, CharSet = CharSet.Unicode)]
         static extern IntPtr LoadLibrary(
-                    string librayName);
+                    string libraryName);
 
         [DllImport("CashDrawerNativeAccess.dll", CharSet = CharSet.Unicode)]
         protected static extern System.IntPtr OpenServiceDLL(String DeviceClass, String DeviceName, String installpath, out int lRCEX);
@@ -428,8 +428,8 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
             get
             {
                 this.CheckOpen();
-                string n = this.GetPropertyStringImpl(UposHiConst.PIDX_DeviceDescription, "", this.DLLHandler);
-                return n != null ? n : "";
+                string result = this.GetPropertyStringImpl(UposHiConst.PIDX_DeviceDescription, "", this.DLLHandler);
+                return result != null ? result : "";
             }
         }
         public override bool DeviceEnabled
@@ -453,17 +453,17 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 lock (this)
                 {
                     int n;
-                    int value2 = 0;
+                    int rc = 0;
                     int rcex = 0;
                     n = 0;
                     if (value)
                     {
                         n = 1;
                     }
-                    value2 = SetPropertyNumber(UposHiConst.PIDX_DeviceEnabled, n, out rcex, this.DLLHandler);
-                    if (value2 != 0)
+                    rc = SetPropertyNumber(UposHiConst.PIDX_DeviceEnabled, n, out rcex, this.DLLHandler);
+                    if (rc != 0)
                     {
-                        throw this.CreatePosControlException(value2, rcex);
+                        throw this.CreatePosControlException(rc, rcex);
                     }
                     if (value)
                     {
@@ -480,8 +480,8 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
         {
             get
             {
-                string s = this.GetPropertyStringImpl(UposHiConst.PIDX_DeviceName, "", this.DLLHandler);
-                return s != null ? s : "";
+                string result = this.GetPropertyStringImpl(UposHiConst.PIDX_DeviceName, "", this.DLLHandler);
+                return result != null ? result : "";
             }
         }
         public override Microsoft.PointOfService.DirectIOData DirectIO(int command, int data, object obj)
@@ -495,20 +495,20 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 IntPtr ptrReply;
                 if (obj is string)
                 {
-                    string ptr = (String)obj;
-                    ptrMem = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(ptr);
+                    string str = (String)obj;
+                    ptrMem = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(str);
                     ptrReply = ptrMem;
-                    n = DirectIO(command, ref data, UposConst.DIO_OBJ_TYPE_STRING, ref ptrReply, ptr.Length, out rcex, this.DLLHandler);
+                    n = DirectIO(command, ref data, UposConst.DIO_OBJ_TYPE_STRING, ref ptrReply, str.Length, out rcex, this.DLLHandler);
                 }
                 else if (obj is byte[])
                 {
-                    byte[] ptr = (byte[])obj;
+                    byte[] bytes = (byte[])obj;
                     int iSize;
-                    if (0 < ptr.Length)
+                    if (0 < bytes.Length)
                     {
-                        iSize = System.Runtime.InteropServices.Marshal.SizeOf(ptr[0]) * ptr.Length;
+                        iSize = System.Runtime.InteropServices.Marshal.SizeOf(bytes[0]) * bytes.Length;
                         ptrMem = System.Runtime.InteropServices.Marshal.AllocHGlobal(iSize);
-                        System.Runtime.InteropServices.Marshal.Copy(ptr, 0, ptrMem, ptr.Length);
+                        System.Runtime.InteropServices.Marshal.Copy(bytes, 0, ptrMem, bytes.Length);
                     }
                     else
                     {
@@ -516,7 +516,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                     }
 
                     ptrReply = ptrMem;
-                    n = DirectIO(command, ref data, UposConst.DIO_OBJ_TYPE_BYTE, ref ptrReply, ptr.Length, out rcex, this.DLLHandler);
+                    n = DirectIO(command, ref data, UposConst.DIO_OBJ_TYPE_BYTE, ref ptrReply, bytes.Length, out rcex, this.DLLHandler);
                 }
                 else
                 {
@@ -559,17 +559,17 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 lock (this)
                 {
                     int n;
-                    int value2 = 0;
+                    int rc = 0;
                     int rcex = 0;
                     n = 0;
                     if (value)
                     {
                         n = 1;
                     }
-                    value2 = SetPropertyNumber(UposHiConst.PIDX_FreezeEvents, n, out rcex, this.DLLHandler);
-                    if (value2 != 0)
+                    rc = SetPropertyNumber(UposHiConst.PIDX_FreezeEvents, n, out rcex, this.DLLHandler);
+                    if (rc != 0)
                     {
-                        throw this.CreatePosControlException(value2, rcex);
+                        throw this.CreatePosControlException(rc, rcex);
                     }
                 }
             }
@@ -626,7 +626,7 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                 lock (this)
                 {
                     int n;
-                    int value2 = 0;
+                    int rc = 0;
                     int rcex;
                     rcex = 0;
                     n = UposConst.UPOS_PN_DISABLED;
@@ -634,10 +634,10 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
                     {
                         n = UposConst.UPOS_PN_ENABLED;
                     }
-                    value2 = SetPropertyNumber(UposHiConst.PIDX_PowerNotify, n, out rcex, this.DLLHandler);
-                    if (value2 != 0)
+                    rc = SetPropertyNumber(UposHiConst.PIDX_PowerNotify, n, out rcex, this.DLLHandler);
+                    if (rc != 0)
                     {
-                        throw this.CreatePosControlException(value2, rcex);
+                        throw this.CreatePosControlException(rc, rcex);
                     }
                 }
             }
@@ -857,8 +857,8 @@ namespace jp.co.mivolix.FiscalDriver.CashDrawer
         {
             get
             {
-                string n = this.GetPropertyStringImpl(UposHiConst.PIDX_ServiceObjectDescription, "", this.DLLHandler);
-                return n != null ? n : "";
+                string result = this.GetPropertyStringImpl(UposHiConst.PIDX_ServiceObjectDescription, "", this.DLLHandler);
+                return result != null ? result : "";
             }
         }
         public override Microsoft.PointOfService.ControlState State

@@ -39,7 +39,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
              CharSet = CharSet.Unicode,
             EntryPoint = "LoadLibrary",  // This the function we use to load DLLs manually
             SetLastError = true)]
-        static extern IntPtr LoadLibrary(string librayName);
+        static extern IntPtr LoadLibrary(string libraryName);
 
         //----DLL Funciton Prototype Definition--------
         [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
@@ -122,7 +122,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
         protected static extern int RetrieveCurrentMarker(int lMarkerType, ref IntPtr pBuffer, out int lRCEX, IntPtr dllHandle);
         [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
         protected static extern int RetrieveMarker(int lMarkerType, int lSessionNumber,
-                                  int lSocumentNumber, ref IntPtr pBuffer,
+                                  int lDocumentNumber, ref IntPtr pBuffer,
                                     out int lRCEX, IntPtr dllHandle);
         [DllImport("ElectronicJournalNativeAccess.dll", CharSet = CharSet.Unicode)]
         protected static extern int RetrieveMarkerByDateTime(int lMarkerType, String strDateTime,
@@ -2096,7 +2096,7 @@ namespace jp.co.mivolix.FiscalDriver.EJ
         private event Microsoft.PointOfService.StatusUpdateEventHandler appSUEEvent;
         private event Microsoft.PointOfService.DirectIOEventHandler appDIOEvent;
         private event Microsoft.PointOfService.DataEventHandler appDataEvent;
-        private event Microsoft.PointOfService.DeviceErrorEventHandler appErroEvent;
+        private event Microsoft.PointOfService.DeviceErrorEventHandler appErrorEvent;
         private event Microsoft.PointOfService.OutputCompleteEventHandler appOpCEvent;
 
         //-------------- EVENT RELATED METHODS-----------
@@ -2110,8 +2110,8 @@ namespace jp.co.mivolix.FiscalDriver.EJ
 
         public override event DeviceErrorEventHandler ErrorEvent
         {
-            add { appErroEvent += value; }
-            remove { appErroEvent -= value; }
+            add { appErrorEvent += value; }
+            remove { appErrorEvent -= value; }
         }
         public override event OutputCompleteEventHandler OutputCompleteEvent
         {
@@ -2189,8 +2189,8 @@ namespace jp.co.mivolix.FiscalDriver.EJ
                 WrapperUtility.ConvertErrorCode(lEventParam1),
                 lEventParam2, el, er);
 
-            if (appErroEvent != null)
-                appErroEvent(this, args);
+            if (appErrorEvent != null)
+                appErrorEvent(this, args);
 
             switch (args.ErrorResponse)
             {

@@ -26,7 +26,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
 
         /*** Declaration of External method ***/
         [DllImport("kernel32", SetLastError = true, CharSet = CharSet.Unicode)]
-        private static extern IntPtr LoadLibrary(string librayName);
+        private static extern IntPtr LoadLibrary(string libraryName);
 
         [DllImport("LineDisplayNativeAccess.dll", CharSet = CharSet.Unicode)]
         protected static extern IntPtr OpenServiceDLL([MarshalAs(UnmanagedType.LPWStr)]  string DeviceClass,
@@ -92,7 +92,7 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
         protected static extern int ScrollText(int lDirection, int lUnits, out int lRCEX, IntPtr dllHandle);
 
         [DllImport("LineDisplayNativeAccess.dll")]
-        protected static extern int SetDescriptor(int lDescriptor, int lAttributev, out int lRCEX, IntPtr dllHandle);
+        protected static extern int SetDescriptor(int lDescriptor, int lAttribute, out int lRCEX, IntPtr dllHandle);
 
         [DllImport("LineDisplayNativeAccess.dll")]
         protected static extern int ClearDescriptors(out int lRCEX, IntPtr dllHandle);
@@ -676,8 +676,8 @@ namespace jp.co.mivolix.FiscalDriver.LineDisplay
                 CheckOpen();
                 int lRCEX = 0;
                 // Latin-1 keeps every byte of the pattern, 128 and above too, as one character.
-                System.Text.Encoding wAsciiEnc = System.Text.Encoding.GetEncoding(28591);
-                System.Text.Decoder enc = wAsciiEnc.GetDecoder();
+                System.Text.Encoding latin1Enc = System.Text.Encoding.GetEncoding(28591);
+                System.Text.Decoder enc = latin1Enc.GetDecoder();
 
                 char[] charData = new char[glyph.Length];
                 enc.GetChars(glyph, 0, glyph.Length, charData, 0);
