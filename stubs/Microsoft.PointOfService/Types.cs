@@ -1,5 +1,5 @@
 // Stand-in for POS for .NET (Microsoft.PointOfService), which no package registry serves: only the
-// types and members that this project's files use, with the UPOS numeric values of Uposconst.cs.
+// types and members that this project's files use, with the UPOS numeric values of UposConst.cs.
 using System;
 
 namespace Microsoft.PointOfService
